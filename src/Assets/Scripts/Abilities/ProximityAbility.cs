@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ProximityAbility : Ability {
+	public ProximityAbility() : base() {
+
+	}
+}

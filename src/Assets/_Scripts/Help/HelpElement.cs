@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HelpElement : MonoBehaviour
+{
+    public RectTransform rectTransform;
+    public CanvasGroup canvasGroup;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MaterialSetGroup : MonoBehaviour
+{
+	public MaterialSet[] materialSets;
+}
