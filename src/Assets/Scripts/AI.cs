@@ -557,7 +557,7 @@ public class AI : MonoBehaviour
 			}
 		}
 
-		float startingHealth = creature.stats[(int) StatType.Health].value + level;
+		float startingHealth = creature.stats[(int) StatType.HP].value + level;
 		
 		if (playerCount == 1)
 		{
@@ -572,8 +572,8 @@ public class AI : MonoBehaviour
 			startingHealth *= .88f;
 		}
 
-		creature.stats[(int) StatType.Health].value = Mathf.RoundToInt(startingHealth);
-		creature.stats[(int) StatType.Damage].value += Mathf.RoundToInt(Map.map((float) level, 0, 5f, 0, 3) * Map.map((float) playerCount, 1, 4, .5f, 1));
+		creature.stats[(int) StatType.HP].value = Mathf.RoundToInt(startingHealth);
+		creature.stats[(int) StatType.GunPower].value += Mathf.RoundToInt(Map.map((float) level, 0, 5f, 0, 3) * Map.map((float) playerCount, 1, 4, .5f, 1));
 		creature.stats[(int) StatType.Defense].value += Mathf.RoundToInt(Map.map((float) level, 0, 5f, 0, 9) * Map.map((float) playerCount, 1, 4, .5f, 1));
 		creature.healthMultiplier = UnityEngine.Random.Range(0.85f,1.15f);
 

@@ -18,7 +18,7 @@ public class Gun : MonoBehaviour {
 	public float damageMultiplier;
 	public int cooldown;
 
-	public void SetBlankGun(GunType newGunType, int level) {
+	public void SetBlankGun(GunType newGunType, int level = 0) {
 		gunType = newGunType;
 		buffs = new int[Stat.NUM_STATS];
 		for (int i = 0; i < buffs.Length; i++) {

@@ -300,7 +300,7 @@ public class Creature : MonoBehaviour {
 	}
 
 	public void StartTurn () {
-		actionsLeft = stats[(int)StatType.Action].value;
+		actionsLeft = stats[(int)StatType.Actions].value;
 
 		GameCamera.instance.SwitchCameraMode(GameCamera.CameraMode.Creature, 0);
 		creatureRing.Enable();

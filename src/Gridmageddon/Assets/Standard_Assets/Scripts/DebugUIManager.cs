@@ -906,7 +906,7 @@ public class DebugUIManager : MonoBehaviour
     void CheckActionState()
     {
         // If the current action state is idle...
-        if (PlayerActionManager.instance.currentActionState == PlayerActionManager.ActionState.Idle)
+        if (PlayerActionManager.instance.currentActionState == PlayerActionManager.ActionState.None)
         {
             // ...remove the dPad.
             HideDPad();

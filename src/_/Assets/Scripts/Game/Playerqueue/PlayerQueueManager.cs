@@ -118,7 +118,7 @@ public class PlayerQueueManager : MonoBehaviour {
         playerQueueItems[0].actionsValue.text = GameSession.instance.turnCreature.actionsLeft.ToString();
     }
 
-    public void DisplayAlert(string message, float messageDuration) {
+    public void DisplayAlert(string message, float messageDuration = 3f) {
         if (alertRoutine != null) {
             StopCoroutine(alertRoutine);
             infoSlider.value = 0.0f;
