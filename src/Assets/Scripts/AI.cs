@@ -291,6 +291,7 @@ public class AI : MonoBehaviour
 	private void Start ()
 	{
 		SubscribeToCreature (creature);
+		SubscribeToGameSession ();
 
 		if (properties.startingGun != null)
 		{
@@ -357,6 +358,22 @@ public class AI : MonoBehaviour
 				currentTargetCreature = null;
 				currentTargetTile = null;
 				RaiseTargetLost();
+			}
+		}
+
+		if (currentTargetCreature == null)
+		{
+			float bestThreat = -1f, bestDistance = 0f;
+			foreach (Creature player in knownPlayerCreatures)
+			{
+				float threat = damageMemory.ContainsKey(player) ? damageMemory[player] : 0f;
+				float distance = Vector3.Distance(player.transform.position, transform.position);
+				if (!player.dead && !player.cloaked && (threat > bestThreat || (threat == bestThreat && distance < bestDistance)))
+				{
+					currentTargetCreature = player;
+					bestThreat = threat;
+					bestDistance = distance;
+				}
 			}
 		}
 

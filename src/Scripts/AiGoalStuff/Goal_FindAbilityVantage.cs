@@ -39,6 +39,7 @@ public class Goal_FindAbilityVantage : Goal{
         if (!PickTargetTile())
         {
             Debug.LogWarning("no target tile could be chosen for: " + _myAI.gameObject.name + ", skipping..");
+            _myAI.SkipAction();
         }
               
         yield return null;

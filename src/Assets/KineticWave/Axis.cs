@@ -1,0 +1,5 @@
+public enum Axis {
+	X,
+	Y,
+	Z
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Prop : MonoBehaviour
+{
+    public GameObject infectionObject;
+
+    public void EnableInfection()
+    {
+        infectionObject.SetActive(true);
+    }
+}

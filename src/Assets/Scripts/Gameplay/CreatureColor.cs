@@ -1,0 +1,7 @@
+public enum CreatureColor {
+	Red,
+	Blue,
+	Green,
+	Yellow,
+	None
+}
