@@ -9,84 +9,44 @@ public static partial class LevelGenScene
 
     static void Abilities(AbilityManager manager)
     {
-        manager.genericAbilities = new List<Ability>
-        {
-            NewAbility<Ability>("FreezeRayAbility", "FreezeEffect", false, Line(), Diagonal()),
-            NewAbility<Ability>("CloakAbility", "CloakEffect", false, Self(), null),
-            NewAbility<Ability>("UtilityBeltAbility", "UtilityBeltEffect", false, Self(), null)
-        };
-        manager.damageAbilities = new List<DamageAbility>
-        {
-            NewAbility<DamageAbility>("PistolAbility", "PistolDamageEffect", true, Line(), Diagonal()),
-            NewAbility<DamageAbility>("SniperAbility", "SniperDamageEffect", true, Line(), Diagonal()),
-            NewAbility<DamageAbility>("GrenadeLauncherAbility", "GrenadeDamageEffect", true, Blast(), null),
-            NewAbility<DamageAbility>("GrenadeAbility", "ExplosionEffect", false, Blast(), null),
-            NewAbility<DamageAbility>("MineAbility", "ExplosionEffect", false, Self(), null),
-            NewAbility<DamageAbility>("EnemyMeleeAbility", "EnemyMeleeEffect", false, Line(), Diagonal()),
-            NewAbility<DamageAbility>("EnemyShotAbility", "EnemyShotEffect", false, Line(), Diagonal()),
-            NewAbility<DamageAbility>("EnemyHealAbility", "HealEffect", false, Self(), null)
-        };
-        manager.shotgunAbilities = new List<ShotgunAbility>
-        {
-            NewAbility<ShotgunAbility>("ShotgunAbility", "ShotgunDamageEffect", true, null, null),
-            NewAbility<ShotgunAbility>("EnemySpreadAbility", "EnemySpreadEffect", false, null, null)
-        };
-        manager.buffAbilities = new List<BuffAbility> { NewAbility<BuffAbility>("AttackBuffAbility", "AttackBuffEffect", false, Self(), null) };
+        DamageAbility pistol = AsGun(NewAbility<DamageAbility>("PistolAbility", "PistolDamageEffect", Line(), Diagonal()));
+        pistol.useCorners = true;
+        DamageAbility sniper = AsGun(NewAbility<DamageAbility>("SniperAbility", "SniperDamageEffect", Line(), Diagonal()));
+        sniper.penetrating = true;
+        sniper.extraRange = 2;
+        ShotgunAbility shotgun = AsGun(NewAbility<ShotgunAbility>("ShotgunAbility", "ShotgunDamageEffect", null, null));
+        shotgun.extraRange = -2;
+        DamageAbility launcher = AsBlast(AsGun(NewAbility<DamageAbility>("GrenadeLauncherAbility", "GrenadeDamageEffect", Area(), null)));
+        launcher.cooldownLength = 1;
+
+        DamageAbility grenade = AsBlast(AsItem(NewAbility<DamageAbility>("GrenadeAbility", "ExplosionEffect", Area(), null)));
+        grenade.extraRange = 1;
+        DamageAbility mine = AsBlast(AsItem(NewAbility<DamageAbility>("MineAbility", "ExplosionEffect", Self(), null)));
+        Ability freezeRay = AsItem(NewAbility<Ability>("FreezeRayAbility", "FreezeEffect", Line(), Diagonal()));
+        freezeRay.useCorners = true;
+        Ability cloak = AsSelfOnly(AsItem(NewAbility<Ability>("CloakAbility", "CloakEffect", Self(), null)));
+        Ability belt = AsSelfOnly(AsItem(NewAbility<Ability>("UtilityBeltAbility", "UtilityBeltEffect", Self(), null)));
+        BuffAbility attackBuff = AsSelfOnly(NewAbility<BuffAbility>("AttackBuffAbility", "AttackBuffEffect", Self(), null));
+        attackBuff.batteryAbility = true;
+        attackBuff.batteries = 1;
+        attackBuff.cooldownLength = 2;
+        attackBuff.statMultiplier = 1.5f;
+
+        DamageAbility heal = NewAbility<DamageAbility>("EnemyHealAbility", "HealEffect", Self(), null);
+        heal.useLocation = true;
+        heal.statMultiplier = 1f;
+
+        manager.genericAbilities = new List<Ability> { freezeRay, cloak, belt };
+        // enemies attack in a direction: a location ability's range check reads the turn creature's active ability, unset before its first attack
+        manager.damageAbilities = new List<DamageAbility> { pistol, sniper, launcher, grenade, mine, heal,
+            NewAbility<DamageAbility>("EnemyMeleeAbility", "EnemyMeleeEffect", Line(), Diagonal()),
+            NewAbility<DamageAbility>("EnemyShotAbility", "EnemyShotEffect", Line(), Diagonal()) };
+        manager.shotgunAbilities = new List<ShotgunAbility> { shotgun, NewAbility<ShotgunAbility>("EnemySpreadAbility", "EnemySpreadEffect", null, null) };
+        manager.buffAbilities = new List<BuffAbility> { attackBuff };
         manager.proximityAbilities = new List<ProximityAbility>();
-
-        foreach (Ability gun in new Ability[] { manager.damageAbilities[0], manager.damageAbilities[1], manager.damageAbilities[2], manager.shotgunAbilities[0] })
-        {
-            gun.weaponAbility = true;
-            gun.tintParticlesToDamageColor = true;
-            gun.abilityLightSettings.intensity = 2f;
-            gun.particlePrefab = Particles(null, gun.id + "Particles").gameObject;
-            gun.lineRendererPrefab = LinePrefab(gun.id + "Line");
-            gun.activateSound = GameScenes.SilentClip(0.5f);
-            gun.animationID = "Shoot";
-        }
-        manager.damageAbilities[0].useCorners = true;
-        manager.damageAbilities[1].penetrating = true;
-        manager.damageAbilities[1].extraRange = 2;
-        manager.shotgunAbilities[0].extraRange = -2;
-        foreach (DamageAbility blast in new DamageAbility[] { manager.damageAbilities[2], manager.damageAbilities[3], manager.damageAbilities[4] })
-        {
-            blast.useLocation = true;
-            blast.positionalParticlePrefab = Particles(null, blast.id + "Blast").gameObject;
-        }
-        manager.damageAbilities[2].cooldownLength = 1;
-        manager.damageAbilities[7].useLocation = true;
-
-        foreach (Ability item in new Ability[] { manager.genericAbilities[0], manager.genericAbilities[1], manager.genericAbilities[2], manager.damageAbilities[3], manager.damageAbilities[4] })
-        {
-            item.itemAbility = true;
-            item.animationID = "Use";
-        }
-        foreach (Ability self in new Ability[] { manager.genericAbilities[1], manager.genericAbilities[2], manager.buffAbilities[0] })
-        {
-            self.selfOnly = true;
-            self.useCenter = true;
-        }
-        manager.genericAbilities[0].useCorners = true;
-        manager.damageAbilities[3].extraRange = 1;
-        manager.buffAbilities[0].batteryAbility = true;
-        manager.buffAbilities[0].batteries = 1;
-        manager.buffAbilities[0].cooldownLength = 2;
-        manager.buffAbilities[0].statMultiplier = 1.5f;
-
-        foreach (DamageAbility damage in manager.damageAbilities)
-        {
-            damage.statType = damage.itemAbility ? StatType.AbilityPower : StatType.GunPower;
-            damage.statMultiplier = 1.2f;
-        }
-        manager.damageAbilities[7].statMultiplier = 1f;
-        foreach (ShotgunAbility spread in manager.shotgunAbilities)
-        {
-            spread.statType = StatType.GunPower;
-            spread.statMultiplier = 1.2f;
-        }
     }
 
-    static T NewAbility<T>(string id, string effectID, bool gun, List<AffectedTilePosition> positions, List<AffectedTilePosition> diagonal) where T : Ability, new()
+    static T NewAbility<T>(string id, string effectID, List<AffectedTilePosition> positions, List<AffectedTilePosition> diagonal) where T : Ability, new()
     {
         T ability = new T();
         ability.id = id;
@@ -96,14 +56,58 @@ public static partial class LevelGenScene
         ability.abilityLightSettings = new AbilityLightSettings();
         ability.delayBefore = 0.25f;
         ability.delayAfter = 0.5f;
+        DamageAbility damage = ability as DamageAbility;
+        if (damage != null)
+        {
+            damage.statType = StatType.GunPower;
+            damage.statMultiplier = 1.2f;
+        }
         return ability;
+    }
+
+    static T AsGun<T>(T gun) where T : Ability
+    {
+        gun.weaponAbility = true;
+        gun.tintParticlesToDamageColor = true;
+        gun.abilityLightSettings.intensity = 2f;
+        gun.particlePrefab = Particles(null, gun.id + "Particles").gameObject;
+        gun.lineRendererPrefab = LinePrefab(gun.id + "Line");
+        gun.activateSound = GameScenes.SilentClip(0.5f);
+        gun.animationID = "Shoot";
+        return gun;
+    }
+
+    static T AsItem<T>(T item) where T : Ability
+    {
+        item.itemAbility = true;
+        item.animationID = "Use";
+        DamageAbility damage = item as DamageAbility;
+        if (damage != null)
+        {
+            damage.statType = StatType.AbilityPower;
+        }
+        return item;
+    }
+
+    static T AsSelfOnly<T>(T ability) where T : Ability
+    {
+        ability.selfOnly = true;
+        ability.useCenter = true;
+        return ability;
+    }
+
+    static DamageAbility AsBlast(DamageAbility blast)
+    {
+        blast.useLocation = true;
+        blast.positionalParticlePrefab = Particles(null, blast.id + "Blast").gameObject;
+        return blast;
     }
 
     static List<AffectedTilePosition> Line() { return new List<AffectedTilePosition> { new AffectedTilePosition(new Vector2Int(0, 1), 1f) }; }
     static List<AffectedTilePosition> Diagonal() { return new List<AffectedTilePosition> { new AffectedTilePosition(new Vector2Int(1, 1), 1f) }; }
     static List<AffectedTilePosition> Self() { return new List<AffectedTilePosition> { new AffectedTilePosition(new Vector2Int(0, 0), 1f) }; }
 
-    static List<AffectedTilePosition> Blast()
+    static List<AffectedTilePosition> Area()
     {
         List<AffectedTilePosition> blast = Self();
         for (int i = 0; i < 4; i++)
@@ -181,7 +185,7 @@ public static partial class LevelGenScene
     static GameObject PlayerPrefab()
     {
         GameObject go = GameScenes.Prefab("Player", typeof(Creature), typeof(Player), typeof(CreatureGun), typeof(CreatureItem), typeof(MaterialAssigner));
-        Creature creature = NewCreature(go, "Players", Stats(10, 2, 1, 5, 4, 2));
+        Creature creature = NewCreature(go, "Players", Stats(playerStats));
         creature.aggroed = true;
         creature.creatureUIPrefab = healthUIPrefab;
         creature.reviveParticle = Particles(null, "ReviveParticles").gameObject;

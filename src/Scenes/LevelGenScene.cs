@@ -6,6 +6,7 @@ using UnityEngine;
 public static partial class LevelGenScene
 {
     static readonly Color[] colors = { new Color(1f, 0.2f, 0.2f), new Color(0.2f, 0.4f, 1f), new Color(0.2f, 1f, 0.3f), new Color(1f, 0.9f, 0.2f), Color.white };
+    static readonly int[] playerStats = { 10, 2, 1, 5, 4, 2 };   // HP, GunPower, AbilityPower, Range, Speed, Actions
 
     public static void Build()
     {
@@ -55,7 +56,7 @@ public static partial class LevelGenScene
         session.playerStartingStats = new PlayerStats[4];
         for (int i = 0; i < session.playerStartingStats.Length; i++)
         {
-            session.playerStartingStats[i] = new PlayerStats { stats = Stats(10, 2, 1, 5, 4, 2) };
+            session.playerStartingStats[i] = new PlayerStats { stats = Stats(playerStats) };
         }
         session.minimap = new GameObject("Minimap").AddComponent<Minimap>();
         Sounds(session);

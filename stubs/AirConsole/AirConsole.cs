@@ -82,7 +82,7 @@ namespace NDream.AirConsole
         public void ReceiveMessage(int deviceId, string json)
         {
             JToken data = JToken.Parse(json);
-            pending.Add(() => onMessage?.Invoke(deviceId, data));
+            if (connected.Contains(deviceId)) pending.Add(() => onMessage?.Invoke(deviceId, data));
         }
 
         public string GetNickname(int device_id) { return devices.TryGetValue(device_id, out Device d) ? d.nickname : null; }

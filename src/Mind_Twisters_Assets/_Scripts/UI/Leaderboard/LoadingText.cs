@@ -12,7 +12,6 @@ namespace Iris.Subroutines
         public float dotInterval = 0.4f;
 
         private float timer;
-        private int dots;
 
         private void Update()
         {
@@ -22,12 +21,7 @@ namespace Iris.Subroutines
             }
 
             timer += Time.deltaTime;
-            if (timer >= dotInterval)
-            {
-                timer = 0;
-                dots = (dots + 1) % 4;
-                loadingText.text = baseText + new string('.', dots);
-            }
+            loadingText.text = baseText + new string('.', (int)(timer / dotInterval) % 4);
         }
     }
 }

@@ -39,7 +39,7 @@ public class AirConsoleManager : MonoBehaviour {
         AirConsole.instance.onDisconnect += Leave;
         AirConsole.instance.onMessage += OnMessage;
         AirConsole.instance.onHighScoreStored += highScore => LeaderboardManager.instance.RequestHighScores(highScore);
-        AirConsole.instance.onHighScores += highScores => { Debug.Log("TMPDBG " + highScores.ToString(Newtonsoft.Json.Formatting.None)); LeaderboardManager.instance.PopulateListing(highScores); };
+        AirConsole.instance.onHighScores += highScores => LeaderboardManager.instance.PopulateListing(highScores);
         initialized = true;
     }
 
