@@ -14,6 +14,8 @@ public static class InitializationScene
         Persistent<PlayerConnectionManager>();
         Persistent<InGameDisconnectManager>();
         Persistent<AirConsoleManager>();
+        // Sound.OnDestroy leaves AirConsole.onReady on every platform: on Debug the AirConsole object is here too
+        if (GameScenes.platform != PlatformManager.Platform.AirConsole) Persistent<AirConsole>();
 
         PlayerMaterialManager materials = Persistent<PlayerMaterialManager>();
         materials.materialSets = new MaterialSet[materials.materialIDNames.Length];

@@ -62,7 +62,7 @@ public static partial class LevelGenScene
         Sounds(session);
 
         GameCamera gameCamera = Managers(board);
-        DebugTools();
+        DebugTools(session.vertexBaker);
 
         DebugUIManager ui = LevelGenUI.Build();
         session.uiManager = ui;
@@ -292,10 +292,31 @@ public static partial class LevelGenScene
         return spawner;
     }
 
-    // Debug tools (job 15): keys 1-5 equip items and generated guns on player 1
-    static void DebugTools()
+    // Debug tools (job 15): keys 1-5 equip items and generated guns on player 1; BakeTester bakes the baker's
+    // groups at start (a test floor with its light, off the board) and SHTest samples that group every frame
+    static void DebugTools(VertexBaker baker)
     {
         GameObject go = new GameObject("DebugTools");
+        MeshRenderer floor = Model(go, "BakeTestFloor");
+        VertexLight light = GameScenes.Child(go, "BakeTestLight", typeof(VertexLight)).GetComponent<VertexLight>();
+        light.transform.localPosition = new Vector3(0, 2, 0);
+        light.color = Color.white;
+        light.intensity = 1f;
+        light.range = 4f;
+        light.ambient = 0.2f;
+        VertexBakingGroup group = go.AddComponent<VertexBakingGroup>();
+        group.meshFilterTransforms = new List<Transform> { floor.transform };
+        group.vertexLightTransforms = new List<Transform> { light.transform };
+        baker.bakingGroups.Add(group);
+        go.AddComponent<BakeTester>().baker = baker;
+        SHTest sh = go.AddComponent<SHTest>();
+        sh.bakingGroup = group;
+        sh.shObject = GameScenes.Child(go, "SHProbe", typeof(SphericalHarmonicsObject)).GetComponent<SphericalHarmonicsObject>();
+        sh.shObject.samplePoint = sh.shObject.transform;
+        sh.shObject.samplePoint.localPosition = new Vector3(0, 1, 0);
+        sh.shObject.renderers = new List<Renderer> { floor };
+        go.transform.position = new Vector3(-20, 0, -20);
+
         ItemTesterDeleteMe items = go.AddComponent<ItemTesterDeleteMe>();
         items.statPointItem = NewItem<StatPointItem>("StatPoint", Item.ItemType.StatPoint, false);
         items.reviveItem = NewItem<ReviveItem>("Revive", Item.ItemType.Revive, false);

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.CinematicEffects;
 
-// The "LevelGen" scene's UI: loading screen, player queue, post-match and leaderboards, debug UI, quality and difficulty.
+// The "LevelGen" scene's UI: loading screen, player queue, post-match and leaderboards, debug UI, quality.
 public static class LevelGenUI
 {
     static readonly Color[] colors = { new Color(1f, 0.2f, 0.2f), new Color(0.2f, 0.4f, 1f), new Color(0.2f, 1f, 0.3f), new Color(1f, 0.9f, 0.2f) };
@@ -25,10 +25,6 @@ public static class LevelGenUI
         QualityManager quality = new GameObject("QualityManager", typeof(AmbientOcclusion), typeof(AntiAliasing), typeof(QualityManager)).GetComponent<QualityManager>();
         quality.aoEffect = quality.GetComponent<AmbientOcclusion>();
         quality.aaEffect = quality.GetComponent<AntiAliasing>();
-
-        DifficultyUI difficulty = new GameObject("DifficultyUI", typeof(MeshRenderer), typeof(DifficultyUI)).GetComponent<DifficultyUI>();
-        difficulty.difficultyRenderer = difficulty.GetComponent<MeshRenderer>();
-        difficulty.textures = new Texture[] { GameScenes.BlankTexture(), GameScenes.BlankTexture(), GameScenes.BlankTexture() };
 
         new GameObject("ProfilePictureManager", typeof(ProfilePictureManager)).GetComponent<ProfilePictureManager>().defaultSprite = GameScenes.BlankSprite();
 

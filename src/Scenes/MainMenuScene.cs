@@ -27,6 +27,11 @@ public static class MainMenuScene
         glitch.changePositonRange = 5f;
         glitch.createDoubleRange = 5f;
 
+        // the master picks the difficulty in the menu (GameOptions.SetDifficulty): its icon is here
+        DifficultyUI difficulty = new GameObject("DifficultyUI", typeof(MeshRenderer), typeof(DifficultyUI)).GetComponent<DifficultyUI>();
+        difficulty.difficultyRenderer = difficulty.GetComponent<MeshRenderer>();
+        difficulty.textures = new Texture[] { GameScenes.BlankTexture(), GameScenes.BlankTexture(), GameScenes.BlankTexture() };
+
         GunManager gunManager = new GameObject("GunManager").AddComponent<GunManager>();
         gunManager.gunPrefabs = new GunObject[4];
         for (int i = 0; i < gunManager.gunPrefabs.Length; i++)

@@ -123,6 +123,7 @@ public class Sound : MonoBehaviour
         {
             NDream.AirConsole.AirConsole.instance.onReady += Initialize;
         }
+        Initialize("");
     }
 
     void FillAvailableIndices()

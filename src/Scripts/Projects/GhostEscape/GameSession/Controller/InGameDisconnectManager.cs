@@ -62,6 +62,8 @@ public class InGameDisconnectManager : MonoBehaviour
         creature.Die(new DamageData(0, null, creature, creature.color, false), true);
 
         if (GameSession.instance.turnCreature == creature) {
+            // a path or aim left unconfirmed is dropped with the player
+            PlayerActionManager.instance.Cancel(oldConnection.playerNumber);
             // an action under way ends the turn itself
             while (creature.isMoving || creature.isActing) {
                 yield return null;
