@@ -1,15 +1,48 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class BootAndMenuTests
 {
 	[Fact]
-	public void TwoPlayersJoinAndStartReachesTheFirstFloor()
+	public void PlayersJoinAndLeaveThenTheStoryTypesItsLinesAndTheFirstFloorLoads()
 	{
-		GameHarness.StartGame(2);
+		GameHarness.Boot();
+		MainMenuManager menu = MainMenuManager.instance;
+		GameHarness.Key(KeyCode.Alpha1);
+		GameHarness.Key(KeyCode.Alpha3);
+		Assert.Equal(1f, menu.playerJoinScreen.alpha);
+		Assert.Equal("PLAYER 1", menu.playerJoinText[0].text);
+		Assert.Equal(menu.playerColors[2], menu.playerJoinImages[2].color);
+		Assert.True(menu.innerTriangles[2].enabled && !menu.outterTriangles[2].enabled);
+		Assert.Equal("SELECT", menu.playerJoinText[1].text);
+		Assert.Equal("WAITING FOR PLAYER 1 TO START THE GAME", menu.infoText.text);
 
-		Assert.Equal(2, System.Linq.Enumerable.Count(PlayerConnectionManager.instance.playerConnections, c => c != null));
+		GameHarness.Key(KeyCode.Alpha3);
+		GameHarness.Key(KeyCode.Alpha1);
+		Assert.Null(PlayerConnectionManager.instance.playerConnections[2]);
+		Assert.Equal("SELECT", menu.playerJoinText[2].text);
+		Assert.Equal(new Color(0f, 0f, 0f), menu.playerJoinImages[2].color);
+		Assert.Equal("AT LEAST 1 PLAYER REQUIRED TO PLAY", menu.infoText.text);
+
+		GameHarness.Key(KeyCode.Alpha1);
+		GameHarness.Key(KeyCode.Alpha2);
+		GameHarness.Key(KeyCode.Space);
+		Text[] lines = menu.storyManager.prologueLines;
+		string full = "Line 1";
+		List<string> typed = new List<string>();
+		GameHarness.RunUntil(() => { typed.Add(lines[0].text); return typed.Contains("") && lines[0].text == full; }, 4f);
+		Assert.Contains(typed, t => t.Length > 0 && t.Length < full.Length && full.StartsWith(t));
+		GameHarness.Wait(22f);
+		Assert.Equal(new[] { 0f, 0f, 0f, 1f }, lines.Select(l => l.GetComponent<CanvasGroup>().alpha));
+		Assert.Equal("Line 4", lines[3].text);
+
+		GameHarness.Key(KeyCode.Space);
+		GameHarness.RunUntil(() => GameSession.instance != null && GameSession.instance.sessionActive && GameSession.instance.turnCreature != null, 60f);
+		Assert.Equal(2, PlayerConnectionManager.instance.playerConnections.Count(c => c != null));
+		Assert.Equal(2, GameSession.instance.players.Count(p => p != null));
 		Assert.True(GameSession.instance.currentBoard.generated);
 		Assert.Equal(0, GameSession.instance.turnCreature.playerIndex);
 		Assert.Empty(GameHarness.Errors());

@@ -65,6 +65,21 @@ public static class GameHarness
 		return StandIn.LiveObjects().Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
 	}
 
+	// Lays one open, discovered room of size x size floor tiles (from (1,1)) over the session's board, so a rule
+	// can be checked on a known shape; the room lies in the first room group (for its lighting).
+	public static Board OpenArena(int size)
+	{
+		Board board = new GameObject("Arena").AddComponent<Board>();
+		Room room = new Room(new Vector2Int(1, 1), new Vector2Int(size, size));
+		room.roomGroup = GameSession.instance.currentBoard.rooms[0].roomGroup;
+		room.discovered = true;
+		foreach (Tile tile in room.tiles) board[tile.position.x, tile.position.y] = tile;
+		board.ConnectTiles();
+		board.teleporterTiles = new System.Collections.Generic.List<Tile>();
+		GameSession.instance.currentBoard = board;
+		return board;
+	}
+
 	public static string[] Errors()
 	{
 		return log.ToString().Split('\n').Where(l => l.StartsWith("Error:") || l.StartsWith("Exception:")).ToArray();

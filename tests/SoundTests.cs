@@ -70,4 +70,25 @@ public class SoundTests
 		Assert.NotSame(random[0], random[1]);
 		Assert.NotSame(random[2], random[3]);
 	}
+
+	// At any game volume a fade starts from the sound's own level, and a sound stopped (with its fade)
+	// plays again at its level and keeps following the volume.
+	[Fact]
+	public void FadesAndStopsKeepTheSoundFollowingTheVolume()
+	{
+		GameHarness.StartGame(1);
+		GameOptions.instance.volume = 0.5f;
+		Sound ambience = GameSession.instance.ambienceSource;
+		ambience.FadeVolumeTo(1f, 0.5f);
+		GameHarness.Frames(1);
+		Assert.InRange(ambience.audioSource.volume, 0.48f, 0.5f);
+		GameHarness.Wait(1f);
+		Assert.Equal(0.25f, ambience.audioSource.volume, 3);
+		ambience.StopLoop();
+		Assert.False(ambience.audioSource.isPlaying);
+		ambience.PlayLoop(ambience.audioClips[0]);
+		Assert.Equal(0.25f, ambience.audioSource.volume, 3);
+		GameOptions.instance.volume = 1f;
+		Assert.Equal(0.5f, ambience.audioSource.volume, 3);
+	}
 }

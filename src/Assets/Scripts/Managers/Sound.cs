@@ -253,7 +253,7 @@ public class Sound : MonoBehaviour
     public IEnumerator FadeVolume(float fadeLength, float targetVolume, bool stop = false)
     {
         float timer = 0;
-        float originalVolume = audioSource.volume;
+        float originalVolume = _volume;
         while (timer < fadeLength)
         {
             _volume = Map.map(fadeCurve.Evaluate(Map.map(timer, 0, fadeLength, 0, 1)), 0, 1, originalVolume, targetVolume);
@@ -266,7 +266,8 @@ public class Sound : MonoBehaviour
         if (stop)
         {
             audioSource.Stop();
-            audioSource.volume = originalVolume;
+            _volume = originalVolume;
+            OnVolumeChange();
         }
     }
 
