@@ -132,19 +132,16 @@ namespace NDream.AirConsole
             pending.Add(() => onHighScoreStored?.Invoke(stored));
         }
 
-        // per rank ("world", "friends": the uids and whoever stored a score with them, "country": the uids'
-        // countries): the top `top`, then the uids' own scores, at most `total`; each with "ranks": {rank: n}
+        // per rank ("world", "friends": the uids and whoever stored a score with them): the top `top`, then the uids' own scores, at most `total`; each with "ranks": {rank: n}
         public void RequestHighScores(string level_name, string level_version, List<string> uids, List<string> ranks, int total, int top)
         {
             List<JObject> level = highScores.Where(h => InLevel(h, level_name, level_version)).OrderByDescending(h => (float)h["score"]).ToList();
             HashSet<string> friends = new HashSet<string>(uids);
             foreach (JObject h in highScores) if (Uids(h).Overlaps(uids)) friends.UnionWith(Uids(h));
-            HashSet<string> countries = new HashSet<string>(uids.Select(DeviceOf).Where(d => d != null).Select(d => d.country));
             Dictionary<JObject, JObject> picked = new Dictionary<JObject, JObject>();
             foreach (string rank in ranks)
             {
-                List<JObject> list = level.FindAll(h => rank == "world" || rank == "friends" && Uids(h).Overlaps(friends)
-                    || rank == "country" && countries.Contains((string)h["location_country_code"]));
+                List<JObject> list = level.FindAll(h => rank == "world" || rank == "friends" && Uids(h).Overlaps(friends));
                 foreach (JObject h in list.Where((h, i) => i < top || Uids(h).Overlaps(uids)).Take(total))
                 {
                     if (!picked.ContainsKey(h)) picked[h] = new JObject(h) { { "ranks", new JObject() } };
