@@ -27,7 +27,6 @@ public static partial class LevelGenScene
         Ability cloak = AsSelfOnly(AsItem(NewAbility<Ability>("CloakAbility", "CloakEffect", Self(), null)));
         Ability belt = AsSelfOnly(AsItem(NewAbility<Ability>("UtilityBeltAbility", "UtilityBeltEffect", Self(), null)));
         BuffAbility attackBuff = AsSelfOnly(NewAbility<BuffAbility>("AttackBuffAbility", "AttackBuffEffect", Self(), null));
-        attackBuff.batteryAbility = true;
         attackBuff.batteries = 1;
         attackBuff.cooldownLength = 2;
         attackBuff.statMultiplier = 1.5f;
@@ -379,8 +378,6 @@ public static partial class LevelGenScene
     {
         GameObject go = Piece("Chest");
         ItemCache cache = go.AddComponent<ItemCache>();
-        cache.items = new List<Item>();
-        cache.neighborTiles = new List<Tile>();
         cache.gunItemPrefab = NewGunItem(true);
         cache.itemPrefabs = new List<Item>
         {
@@ -401,7 +398,6 @@ public static partial class LevelGenScene
         GameObject go = prefab ? GameScenes.Prefab(name, typeof(T)) : parent != null ? GameScenes.Child(parent, name, typeof(T)) : new GameObject(name, typeof(T));
         T item = go.GetComponent<T>();
         item.itemName = name;
-        item.itemID = type.ToString();
         item.itemDescription = description;
         item.icon = GameScenes.BlankSprite();
         item.type = type;

@@ -58,15 +58,11 @@ public static partial class LevelGenScene
         {
             session.playerStartingStats[i] = new PlayerStats { stats = Stats(playerStats) };
         }
-        session.minimap = new GameObject("Minimap").AddComponent<Minimap>();
         Sounds(session);
 
-        GameCamera gameCamera = Managers(board);
+        Managers(board);
         DebugTools(session.vertexBaker);
-
-        DebugUIManager ui = LevelGenUI.Build();
-        session.uiManager = ui;
-        gameCamera.uiManager = ui;
+        LevelGenUI.Build();
     }
 
     static void Sounds(GameSession session)
@@ -84,7 +80,7 @@ public static partial class LevelGenScene
         session.voTauntSource = GameScenes.Sound(audio, "VOTaunt", Sound.SoundType.Voiceover, 3f, 3f);
     }
 
-    static GameCamera Managers(Board board)
+    static void Managers(Board board)
     {
         GameObject go = new GameObject("Managers");
         go.AddComponent<PlayerActionManager>();
@@ -132,9 +128,6 @@ public static partial class LevelGenScene
 
         GameCamera gameCamera = new GameObject("CameraPivot").AddComponent<GameCamera>();
         gameCamera.pivot = gameCamera.transform;
-        gameCamera.cam = GameScenes.Child(gameCamera.gameObject, "Camera", typeof(Camera), typeof(ScreenShake)).GetComponent<Camera>();
-        gameCamera.cam.transform.localPosition = new Vector3(0, 10, -7);
-        gameCamera.cam.transform.localRotation = Quaternion.Euler(55, 0, 0);
         gameCamera.creatureMover = mover;
 
         FogOfWar fog = new GameObject("FogOfWar").AddComponent<FogOfWar>();
@@ -149,7 +142,6 @@ public static partial class LevelGenScene
         fogMesh.minimapFogMesh = GameScenes.Child(fogMesh.gameObject, "MinimapFog", typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshFilter>();
         fogMesh.minimapFogParent = new GameObject("MinimapFogs").transform;
         fogMesh.revealCurve = GameScenes.Linear();
-        return gameCamera;
     }
 
     static BoardSpawner BoardSpawner(Board board, BoardStyler styler)

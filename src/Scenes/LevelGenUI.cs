@@ -11,7 +11,7 @@ public static class LevelGenUI
     static readonly StatType[] upgradableStats = { StatType.HP, StatType.GunPower, StatType.AbilityPower, StatType.Range, StatType.Speed };
     const int itemsPerChest = 4;
 
-    public static DebugUIManager Build()
+    public static void Build()
     {
         GameObject canvas = new GameObject("GameCanvas", typeof(RectTransform));
 
@@ -28,7 +28,7 @@ public static class LevelGenUI
 
         new GameObject("ProfilePictureManager", typeof(ProfilePictureManager)).GetComponent<ProfilePictureManager>().defaultSprite = GameScenes.BlankSprite();
 
-        return DebugUI(canvas);
+        DebugUI(canvas);
     }
 
     static void PlayerQueue(GameObject canvas)
@@ -167,7 +167,7 @@ public static class LevelGenUI
         return go.GetComponent<Player>();
     }
 
-    static DebugUIManager DebugUI(GameObject canvas)
+    static void DebugUI(GameObject canvas)
     {
         DebugUIManager ui = GameScenes.UI(canvas, "DebugUI", typeof(DebugUIManager)).GetComponent<DebugUIManager>();
 
@@ -243,7 +243,6 @@ public static class LevelGenUI
         ui.gameOverText.SetActive(false);
         ui.gameOverButton = Button(ui.gameObject, "GameOverButton").gameObject;
         ui.gameOverButton.SetActive(false);
-        return ui;
     }
 
     static Button Button(GameObject parent, string name)

@@ -111,7 +111,7 @@ namespace NDream.AirConsole
 
         // keeps a score only when it beats the stored one of the same players in that level;
         // onHighScoreStored answers with the stored high score, or null when it was no new best
-        public void StoreHighScore(string level_name, string level_version, float score, List<string> uids, JObject data = null)
+        public void StoreHighScore(string level_name, string level_version, float score, List<string> uids)
         {
             JObject old = highScores.Find(h => InLevel(h, level_name, level_version) && Uids(h).SetEquals(uids));
             JToken stored = null;
@@ -122,7 +122,7 @@ namespace NDream.AirConsole
                 string country = first != null ? first.country : "us";
                 JObject entry = new JObject
                 {
-                    { "level_name", level_name }, { "level_version", level_version }, { "score", score }, { "data", data },
+                    { "level_name", level_name }, { "level_version", level_version }, { "score", score },
                     { "uids", new JArray(uids) }, { "nicknames", new JArray(uids.Select(u => DeviceOf(u)?.nickname ?? u)) },
                     { "location_country_code", country }, { "location_country_name", new RegionInfo(country).EnglishName }
                 };

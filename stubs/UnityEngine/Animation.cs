@@ -14,11 +14,8 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { bools[name] = value; }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public void SetInteger(string name, int value) { ints[name] = value; }
-        // without a state machine nothing consumes a trigger: it stays set (read it with GetBool)
+        // without a state machine nothing consumes a trigger: it stays set
         public void SetTrigger(string name) { bools[name] = true; }
-        public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0; }
-        public int GetInteger(string name) { return ints.TryGetValue(name, out int v) ? v : 0; }
     }
 
     [Serializable]

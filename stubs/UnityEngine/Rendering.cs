@@ -36,7 +36,6 @@ namespace UnityEngine
         }
 
         public static void SetGlobalTexture(string name, Texture value) { globals.Set(name, value); }
-        public static Texture GetGlobalTexture(string name) { return globals.Get<Texture>(name); }
     }
 
     public class Material : Object
@@ -120,23 +119,20 @@ namespace UnityEngine
         Sprite() { }
 
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
     }
 
     public sealed class Mesh : Object
     {
         internal MeshFilter owner;
         Vector3[] verts = new Vector3[0], norms = new Vector3[0];
-        Vector2[] uvs = new Vector2[0];
         Color[] cols = new Color[0];
         int[] tris = new int[0];
 
         // like Unity, the arrays are copied in and out
         public Vector3[] vertices { get { return (Vector3[])verts.Clone(); } set { verts = (Vector3[])value.Clone(); } }
         public Vector3[] normals { get { return (Vector3[])norms.Clone(); } set { norms = (Vector3[])value.Clone(); } }
-        public Vector2[] uv { get { return (Vector2[])uvs.Clone(); } set { uvs = (Vector2[])value.Clone(); } }
         public Color[] colors { get { return (Color[])cols.Clone(); } set { cols = (Color[])value.Clone(); } }
         public int[] triangles { get { return (int[])tris.Clone(); } set { tris = (int[])value.Clone(); } }
         public int vertexCount { get { return verts.Length; } }
@@ -196,14 +192,11 @@ namespace UnityEngine
         Vector3[] positions = { new Vector3(0, 0, 0), new Vector3(0, 0, 1) };
 
         public float startWidth { get; set; } = 1;
-        public float endWidth { get; set; } = 1;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
 
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+        public void SetWidth(float start, float end) { startWidth = start; }
+        public void SetColors(Color start, Color end) { startColor = start; }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public sealed class Light : Behaviour

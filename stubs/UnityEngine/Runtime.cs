@@ -49,7 +49,6 @@ namespace UnityEngine
         static int level = 2;
 
         public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index) { level = index; }
     }
 
     public struct LayerMask

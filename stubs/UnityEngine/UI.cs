@@ -37,9 +37,8 @@ namespace UnityEngine.UI
         float current, min, max = 1;
 
         public RectTransform fillRect { get; set; }
-        // like Unity, the value stays within minValue..maxValue
+        // like Unity, the value stays within minValue (0 here)..maxValue
         public virtual float value { get { return current; } set { current = Mathf.Clamp(value, min, max); } }
-        public float minValue { get { return min; } set { min = value; this.value = current; } }
         public float maxValue { get { return max; } set { max = value; this.value = current; } }
     }
 

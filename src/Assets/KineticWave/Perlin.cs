@@ -15,7 +15,7 @@ public class Perlin {
 
 	public float Noise (float x)
 	{
-		int cell = (int)System.Math.Floor(x);
+		int cell = Mathf.FloorToInt(x);
 		float t = x - cell;
 		float a = gradients[cell & 255] * t;
 		float b = gradients[(cell + 1) & 255] * (t - 1);

@@ -364,13 +364,13 @@ public class AI : MonoBehaviour
 		if (currentTargetCreature == null)
 		{
 			float bestThreat = -1f, bestDistance = 0f;
-			foreach (Creature player in knownPlayerCreatures)
+			for (int i = 0; i < knownPlayerCreatures.Count; i++)
 			{
-				float threat = damageMemory.ContainsKey(player) ? damageMemory[player] : 0f;
-				float distance = Vector3.Distance(player.transform.position, transform.position);
-				if (!player.dead && !player.cloaked && (threat > bestThreat || (threat == bestThreat && distance < bestDistance)))
+				float threat = damageMemory.ContainsKey (knownPlayerCreatures[i]) ? damageMemory[knownPlayerCreatures[i]] : 0f;
+				float distance = Vector3.Distance (knownPlayerCreatures[i].transform.position, transform.position);
+				if (!knownPlayerCreatures[i].dead && !knownPlayerCreatures[i].cloaked && (threat > bestThreat || (threat == bestThreat && distance < bestDistance)))
 				{
-					currentTargetCreature = player;
+					currentTargetCreature = knownPlayerCreatures[i];
 					bestThreat = threat;
 					bestDistance = distance;
 				}

@@ -6,13 +6,26 @@ public static class PFSolverDijkstra
 	{
 		Dictionary<Tile, int> distances = new Dictionary<Tile, int>();
 		Dictionary<Tile, Tile> previous = new Dictionary<Tile, Tile>();
-		PriorityQueue<Tile, int> open = new PriorityQueue<Tile, int>();
+		List<Tile> open = new List<Tile>();
 
 		distances[query.startTile] = 0;
-		open.Enqueue(query.startTile, 0);
+		open.Add(query.startTile);
 
-		while (open.TryDequeue(out Tile tile, out int distance))
+		while (open.Count > 0)
 		{
+			int nearest = 0;
+			for (int i = 1; i < open.Count; i++)
+			{
+				if (distances[open[i]] < distances[open[nearest]])
+				{
+					nearest = i;
+				}
+			}
+
+			Tile tile = open[nearest];
+			int distance = distances[tile];
+			open.RemoveAt(nearest);
+
 			if (tile == query.targetTile)
 			{
 				PFPath path = new PFPath();
@@ -24,14 +37,9 @@ public static class PFSolverDijkstra
 				return path;
 			}
 
-			if (distance > distances[tile])
+			for (int i = 0; i < tile.cardinalConnections.Count; i++)
 			{
-				continue;
-			}
-
-			foreach (TileConnection connection in tile.cardinalConnections)
-			{
-				Tile next = connection.connectedTile;
+				Tile next = tile.cardinalConnections[i].connectedTile;
 				// a door is only crossed straight through, never left for the door beside it
 				if (!IsPassable(query, next) || (tile.type == TileType.Door && next.type == TileType.Door))
 				{
@@ -39,11 +47,11 @@ public static class PFSolverDijkstra
 				}
 
 				int nextDistance = distance + 1;
-				if (!distances.ContainsKey(next) || nextDistance < distances[next])
+				if (!distances.ContainsKey(next))
 				{
 					distances[next] = nextDistance;
 					previous[next] = tile;
-					open.Enqueue(next, nextDistance);
+					open.Add(next);
 				}
 			}
 		}

@@ -46,17 +46,17 @@ public class Tile
 
     public static float DirectionToRotation(Direction direction)
     {
-        return System.Math.Max(0, System.Array.IndexOf(compass, direction)) * 45f;
+        return Mathf.Max(0, System.Array.IndexOf(compass, direction)) * 45f;
     }
 
     public static Direction RotationToDirection(float rotation)
     {
-        return compass[((int)System.Math.Round(rotation / 45f) % 8 + 8) % 8];
+        return compass[(Mathf.RoundToInt(rotation / 45f) % 8 + 8) % 8];
     }
 
     public static float GetRotation(Vector2Int from, Vector2Int to)
     {
-        return (float)(System.Math.Atan2(to.x - from.x, to.y - from.y) * 180 / System.Math.PI);
+        return Mathf.Atan2(to.x - from.x, to.y - from.y) * Mathf.Rad2Deg;
     }
 
     public static List<Direction> GetAdjacentDirections(Direction direction)

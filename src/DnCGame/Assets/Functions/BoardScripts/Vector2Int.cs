@@ -1,3 +1,5 @@
+using UnityEngine;
+
 [System.Serializable]
 public struct Vector2Int
 {
@@ -27,7 +29,7 @@ public struct Vector2Int
 
     public static int DistanceMan(Vector2Int a, Vector2Int b)
     {
-        return System.Math.Abs(a.x - b.x) + System.Math.Abs(a.y - b.y);
+        return Mathf.Abs(a.x - b.x) + Mathf.Abs(a.y - b.y);
     }
 
     public override bool Equals(object obj)

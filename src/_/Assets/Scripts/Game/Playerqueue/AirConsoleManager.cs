@@ -207,7 +207,7 @@ public class AirConsoleManager : MonoBehaviour {
                 case "upgradeStat":
                     if (postMatch && p != null && p.statPoints > 0) {
                         p.statPoints--;
-                        p.creature.UpgradeStat(Enum.Parse<StatType>(data["stat"].ToString(), true));
+                        p.creature.UpgradeStat((StatType)Enum.Parse(typeof(StatType), data["stat"].ToString(), true));
                         p.creature.numStatsIncreased++;
                         SendPostMatch(player);
                     }
@@ -247,7 +247,7 @@ public class AirConsoleManager : MonoBehaviour {
         switch (action) {
             case "move": PlayerActionManager.instance.Move(player); break;
             case "ability": PlayerActionManager.instance.Ability(player, (string)data["id"]); break;
-            case "dpad": PlayerActionManager.instance.DPadDirection(Enum.Parse<Direction>(data["direction"].ToString(), true)); break;
+            case "dpad": PlayerActionManager.instance.DPadDirection((Direction)Enum.Parse(typeof(Direction), data["direction"].ToString(), true)); break;
             case "confirm": PlayerActionManager.instance.Confirm(player); break;
             case "cancel": PlayerActionManager.instance.Cancel(player); break;
             case "skip": PlayerActionManager.instance.SkipAction(player); break;
