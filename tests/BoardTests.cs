@@ -22,9 +22,9 @@ public class BoardTests
 			return GameSession.instance != null && GameSession.instance.sessionActive;
 		}, 60f);
 
-		string[] steps = { "Styling board...", "Spawning board...", "Spawning chests...", "Spawning lights...", "Generating props..",
+		string[] steps = { "Generating board...", "Styling board...", "Spawning board...", "Spawning chests...", "Spawning lights...", "Generating props..",
 			"Baking lights  0%", "Spawning enemies...", "Creating fog of war...", "Finalizing..." };
-		Assert.Equal(steps, loading.SkipWhile(t => t != steps[0]).Where(t => !t.StartsWith("Baking") || t.EndsWith(" 0%")));
+		Assert.Equal(steps, loading.Where(t => !t.StartsWith("Baking") || t.EndsWith(" 0%")));
 		Assert.Contains("Baking lights  100%", loading);
 		Assert.Equal(0f, LoadingScreen.instance.canvasGroup.alpha);
 
@@ -42,6 +42,7 @@ public class BoardTests
 		Assert.NotEmpty(enemies);
 		Assert.All(enemies, e => Assert.True(board.rooms.IndexOf(e.currentTile.sourceRoom) >= 2 && e.currentTile.sourceRoom != last && !e.aggroed));
 		Assert.All(board.roomGroups, g => Assert.Contains(g.groupObject.GetComponent<VertexBakingGroup>().meshFilters, m => m.mesh.colors.Any(c => c.r > 0f)));
+		Assert.Equal(board.roomGroups.Select(g => g.groupObject.GetComponent<VertexBakingGroup>()), session.vertexBaker.bakingGroups);
 		Assert.All(board.rooms, r => Assert.Equal(r.roomGroup == board.rooms[0].roomGroup, r.discovered));
 		Assert.Equal(0f, FogOfWar.instance.fogTexture.GetPixel(board.rooms[0].center.x, board.rooms[0].center.y).a);
 		Assert.Equal(1f, FogOfWar.instance.fogTexture.GetPixel(last.center.x, last.center.y).a);

@@ -11,6 +11,9 @@ public class BootAndMenuTests
 	{
 		GameHarness.Boot();
 		MainMenuManager menu = MainMenuManager.instance;
+		AudioSource music = menu.menuMusic.audioSource;
+		Assert.True(menu.playerJoinScreen.alpha == 0f && menu.loadingScreen.alpha == 0f);
+		Assert.True(music.loop && music.isPlaying);
 		GameHarness.Key(KeyCode.Alpha1);
 		GameHarness.Key(KeyCode.Alpha3);
 		Assert.Equal(1f, menu.playerJoinScreen.alpha);
@@ -39,7 +42,12 @@ public class BootAndMenuTests
 		Assert.Equal(new[] { 0f, 0f, 0f, 1f }, lines.Select(l => l.GetComponent<CanvasGroup>().alpha));
 		Assert.Equal("Line 4", lines[3].text);
 
+		// the menu music and the loading screen fade before LevelGen loads
 		GameHarness.Key(KeyCode.Space);
+		GameHarness.Frames(1);
+		Assert.InRange(menu.loadingScreen.alpha, 0.01f, 0.99f);
+		GameHarness.RunUntil(() => !music.isPlaying, 1f);
+		Assert.True(music);
 		GameHarness.RunUntil(() => GameSession.instance != null && GameSession.instance.sessionActive && GameSession.instance.turnCreature != null, 60f);
 		Assert.Equal(2, PlayerConnectionManager.instance.playerConnections.Count(c => c != null));
 		Assert.Equal(2, GameSession.instance.players.Count(p => p != null));

@@ -10,7 +10,7 @@ public class EnemyTests
 	[Fact]
 	public void AggroedEnemiesHuntAndHitThePlayer()
 	{
-		JobPlay.Start(1);
+		JobPlay.Start(1, 3);
 		Creature player = JobPlay.P(0);
 		JobPlay.Move(Direction.North, Direction.North, Direction.North, Direction.North);
 		JobPlay.Move(Direction.West, Direction.West, Direction.North, Direction.West);
@@ -24,7 +24,7 @@ public class EnemyTests
 		Assert.Empty(GameHarness.Errors());
 	}
 
-	// Dijkstra over walls, props and doors, blocked by living creatures of other teams (the dead only on request);
+	// Dijkstra over walls, props and doors, blocked by living creatures of any team (the dead only on request);
 	// the target tile may hold its creature; the path leaves out the start tile.
 	[Fact]
 	public void PathfindingRespectsTerrainAndBlockers()
@@ -52,7 +52,7 @@ public class EnemyTests
 		Assert.Equal(9, path(walk, true, false).distance);
 		Assert.Equal(5, path(walk, false, false).distance);
 		blocker.teamID = "Enemies";
-		Assert.Equal(5, path(walk, true, false).distance);
+		Assert.Equal(9, path(walk, true, false).distance);
 		blocker.teamID = "Players";
 		blocker.dead = true;
 		Assert.Equal(5, path(walk, true, false).distance);
@@ -230,9 +230,9 @@ static class JobPlay
 	public static List<Creature> Enemies { get { return GameSession.instance.GetCreatureTeam("Enemies"); } }
 
 	// The game started as the harness does, and its elevator intro over
-	public static void Start(int players)
+	public static void Start(int players, int seed = 1)
 	{
-		GameHarness.StartGame(players);
+		GameHarness.StartGame(players, seed);
 		GameHarness.Wait(4f);
 	}
 

@@ -55,6 +55,7 @@ public class LeaderboardTests
 		Assert.Equal(new[] { "1 Alice, Bob 1" }, Shown(boards.friendsFloorsList));
 		Assert.Equal(new[] { "1 Alice, Bob 0 Germany" }, Shown(boards.globalKillsList));
 		Assert.Equal(new[] { "1 Alice, Bob 0" }, Shown(boards.friendsKillsList));
+		Assert.Equal(256, boards.friendsFloorsList[0].icon.sprite.texture.width);   // Alice's picture, loaded
 		Assert.Empty(GameHarness.Errors());
 	}
 

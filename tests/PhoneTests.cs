@@ -59,8 +59,8 @@ public class PhoneTests
 		Assert.Equal("ALICE", PlayerQueueManager.instance.playerQueueItems[0].PlayerName.text);
 
 		// Alice walks next to the chest (seed 1) from her phone; each phone picks an item
-		Walk(1, "NNNNN");
-		Walk(1, "EEEE");
+		Walk(1, "NNNN");
+		Walk(1, "EEENE");
 		Assert.True(ItemCacheManager.instance.itemPromptOpen);
 		ItemCache chest = ItemCacheManager.instance.currentCache;
 		Send(2, "{action:'selectItem',index:3}");
@@ -109,6 +109,7 @@ public class PhoneTests
 		Assert.Equal(1, Creature(0).actionsLeft);
 		Send(1, "{action:'skip'}");
 		Assert.Same(Creature(1), GameSession.instance.turnCreature);
+		Assert.Equal(256, PlayerQueueManager.instance.playerProfilePicture.sprite.texture.width);   // Bob's picture, loaded
 		Send(1, "{action:'move'}");
 		Assert.Equal(PlayerActionManager.ActionState.None, PlayerActionManager.instance.currentActionState);
 		Send(2, "{action:'move'}");

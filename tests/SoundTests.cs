@@ -5,8 +5,8 @@ using Xunit;
 
 public class SoundTests
 {
-	// Job 13: the session starts shuffled looping music and ambience, the intro voice-over ducks the music
-	// and fades it back, footsteps play their clip, and stopping a track fades it out.
+	// Job 13: the session starts shuffled looping music and ambience, the intro voice-over ducks the music and fades
+	// it back, a walk plays footsteps on the walker's Sound, and stopping a track fades it out.
 	[Fact]
 	public void SessionMusicAmbienceVoiceOverFootstepsAndFades()
 	{
@@ -27,12 +27,18 @@ public class SoundTests
 		GameHarness.Wait(1.1f);
 		Assert.Equal(0.9f, music.volume, 3);
 
-		FeetSound feet = s.players[0].creature.creatureAnimator.GetComponent<FeetSound>();
-		feet.PlayFootstep();
-		GameHarness.Frames(1);
+		Creature walker = s.players[0].creature;
+		FeetSound feet = walker.creatureAnimator.GetComponent<FeetSound>();
+		walker.TeleportTo(GameHarness.OpenArena(9)[1, 1]);
+		DebugUIManager ui = GameHarness.Live<DebugUIManager>();
+		ui.PressMove();
+		for (int i = 0; i < 3; i++) ui.PressDPad((int)Direction.East);
+		ui.PressConfirm();
+		GameHarness.RunUntil(() => feet.sound.audioSource.isPlaying, 1.5f);
+		Assert.True(walker.isMoving);
 		Assert.Same(feet.clip, feet.sound.audioSource.clip);
-		Assert.True(feet.sound.audioSource.isPlaying);
 		Assert.InRange(feet.sound.audioSource.pitch, 0.75f, 1.51f);
+		GameHarness.RunUntil(() => !walker.isMoving, 5f);
 
 		s.jukebox.StopCurrentTrack(2.5f);
 		GameHarness.Wait(1.25f);

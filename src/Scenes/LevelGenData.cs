@@ -215,6 +215,9 @@ public static partial class LevelGenScene
         FeetSound feet = creature.creatureAnimator.gameObject.AddComponent<FeetSound>();
         feet.sound = creature.creatureAudioSource;
         feet.clip = GameScenes.SilentClip(0.2f);
+        // the walk clip: two steps a lap, each an animation event that calls PlayFootstep
+        creature.creatureAnimator.animator.loopWhile = "Walking";
+        creature.creatureAnimator.animator.loopClip = new AnimationClip { length = 0.6f, events = new[] { new AnimationEvent { time = 0.15f, functionName = "PlayFootstep" }, new AnimationEvent { time = 0.45f, functionName = "PlayFootstep" } } };
 
         CreatureGun creatureGun = go.GetComponent<CreatureGun>();
         creatureGun.creature = creature;

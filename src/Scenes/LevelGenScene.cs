@@ -11,6 +11,9 @@ public static partial class LevelGenScene
     public static void Build()
     {
         healthUIPrefab = HealthUIPrefab();
+        // before the session: its baker wakes first, so the game's baker is VertexBaker.instance, and its bake
+        // at Start comes before "Generating board..."
+        DebugTools();
         Board board = new GameObject("Board").AddComponent<Board>();
         GameSession session = new GameObject("GameSession").AddComponent<GameSession>();
         session.currentBoard = board;
@@ -61,7 +64,6 @@ public static partial class LevelGenScene
         Sounds(session);
 
         Managers(board);
-        DebugTools(session.vertexBaker);
         LevelGenUI.Build();
     }
 
@@ -284,9 +286,9 @@ public static partial class LevelGenScene
         return spawner;
     }
 
-    // Debug tools (job 15): keys 1-5 equip items and generated guns on player 1; BakeTester bakes the baker's
-    // groups at start (a test floor with its light, off the board) and SHTest samples that group every frame
-    static void DebugTools(VertexBaker baker)
+    // Debug tools (job 15): keys 1-5 equip items and generated guns on player 1; BakeTester bakes its own baker's
+    // group at start (a test floor with its light, off the board) and SHTest samples that group every frame
+    static void DebugTools()
     {
         GameObject go = new GameObject("DebugTools");
         MeshRenderer floor = Model(go, "BakeTestFloor");
@@ -299,7 +301,8 @@ public static partial class LevelGenScene
         VertexBakingGroup group = go.AddComponent<VertexBakingGroup>();
         group.meshFilterTransforms = new List<Transform> { floor.transform };
         group.vertexLightTransforms = new List<Transform> { light.transform };
-        baker.bakingGroups.Add(group);
+        VertexBaker baker = go.AddComponent<VertexBaker>();
+        baker.bakingGroups = new List<VertexBakingGroup> { group };
         go.AddComponent<BakeTester>().baker = baker;
         SHTest sh = go.AddComponent<SHTest>();
         sh.bakingGroup = group;

@@ -48,6 +48,8 @@ public static class MainMenuScene
         menu.startScreen = GameScenes.Group(canvas, "StartScreen");
         menu.playerJoinScreen = GameScenes.Group(canvas, "PlayerJoinScreen");
         menu.loadingScreen = GameScenes.Group(canvas, "LoadingScreen");
+        menu.playerJoinScreen.alpha = 0f;
+        menu.loadingScreen.alpha = 0f;
         menu.debugPlayerJoinKeys = new KeyCode[] { KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4 };
         menu.playerColors = (Color[])colors.Clone();
         menu.playerHeads = new CanvasGroup[4];
@@ -74,6 +76,8 @@ public static class MainMenuScene
         menu.infoText = GameScenes.Text(menu.playerJoinScreen.gameObject, "InfoText", "AT LEAST 1 PLAYER REQUIRED TO PLAY");
         menu.easingCurve = GameScenes.Linear();
         menu.menuMusic = GameScenes.Sound(menu.gameObject, "MenuMusic", Sound.SoundType.Music, 60f);
+        menu.menuMusic.audioSource.clip = menu.menuMusic.audioClips[0];
+        menu.menuMusic.audioSource.loop = menu.menuMusic.audioSource.playOnAwake = true;
         menu.UIAudio = GameScenes.Sound(menu.gameObject, "UIAudio", Sound.SoundType.SoundFX, 0.2f, 0.2f);
         menu.ambienceAudio = GameScenes.Sound(menu.gameObject, "Ambience", Sound.SoundType.SoundFX, 30f);
 

@@ -1,7 +1,8 @@
 // Stand-in for the AirConsole Unity plug-in (NDream.AirConsole): no browser and no phones here. The host
 // connects devices and sends their messages (ConnectDevice, DisconnectDevice, ReceiveMessage: stand-in
-// machinery), messages to phones are printed, profile pictures can't be fetched, and high scores live in
-// an in-memory table. As in the plug-in, events reach the game from Update, one frame later.
+// machinery), messages to phones are printed, profile-picture addresses are answered by the
+// UnityEngine.Networking stand-in, and high scores live in an in-memory table. As in the plug-in, events
+// reach the game from Update, one frame later.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,21 +1,52 @@
-// Stand-in for Unity's Animator (keeps its parameters; no state machine runs), AnimationCurve (Hermite
-// evaluation over its keys, clamped outside them) and Gradient (linear blend of its colour and alpha keys).
+// Stand-in for Unity's Animator (keeps its parameters; no state machine runs: in its stead, stand-in
+// machinery, loopClip loops while the bool parameter named by loopWhile is set, its events calling their
+// function on the GameObject's components; a MonoBehaviour here, a Behaviour in Unity, so that the stand-in
+// engine sends it Update), AnimationClip, AnimationEvent, AnimationCurve (Hermite evaluation over its keys,
+// clamped outside them) and Gradient (linear blend of its colour and alpha keys).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Animator : Behaviour
+    public class Animator : MonoBehaviour
     {
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, int> ints = new Dictionary<string, int>();
+        float clipTime;
+
+        public string loopWhile;
+        public AnimationClip loopClip;
 
         public void SetBool(string name, bool value) { bools[name] = value; }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public void SetInteger(string name, int value) { ints[name] = value; }
         // without a state machine nothing consumes a trigger: it stays set
         public void SetTrigger(string name) { bools[name] = true; }
+
+        void Update()
+        {
+            if (loopClip == null || !bools.TryGetValue(loopWhile, out bool on) || !on) { clipTime = 0; return; }
+            float from = clipTime;
+            clipTime += Time.deltaTime;
+            foreach (var e in loopClip.events)
+                if ((from <= e.time && e.time < clipTime) || e.time < clipTime - loopClip.length)
+                    foreach (var c in gameObject.components.ToArray())
+                        if (c is MonoBehaviour m) StandIn.Send(m, e.functionName);
+            clipTime %= loopClip.length;
+        }
+    }
+
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
     }
 
     [Serializable]

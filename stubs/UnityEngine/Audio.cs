@@ -1,5 +1,7 @@
 // Stand-in for Unity's AudioClip and AudioSource: nothing is heard, but a source plays for its clip's
-// length in game time (Time.time, scaled by pitch), or on and on while looping.
+// length in game time (Time.time, scaled by pitch), or on and on while looping. A source set to play on
+// awake starts when it comes alive; it is a MonoBehaviour here (a Behaviour in Unity) so that the
+// stand-in engine sends it OnEnable.
 using System;
 
 namespace UnityEngine
@@ -16,13 +18,14 @@ namespace UnityEngine
         }
     }
 
-    public sealed class AudioSource : Behaviour
+    public sealed class AudioSource : MonoBehaviour
     {
         bool playing, paused, looping;
         float startedAt, pausedAfter, vol = 1;
 
         public AudioClip clip { get; set; }
         public float pitch { get; set; } = 1;
+        public bool playOnAwake { get; set; }
         public float volume { get { return vol; } set { vol = Mathf.Clamp01(value); } }
 
         public bool loop
@@ -39,6 +42,8 @@ namespace UnityEngine
         float Duration { get { return clip.length / Math.Abs(pitch); } }
 
         public bool isPlaying { get { return playing && !paused && clip != null && (looping || Time.time - startedAt < Duration); } }
+
+        void OnEnable() { if (playOnAwake) Play(); }
 
         public void Play()
         {

@@ -195,7 +195,7 @@ namespace UnityEngine
         }
 
         // Unity calls a message method by name, public or not, with no parameters; an IEnumerator one runs as a coroutine.
-        static void Send(MonoBehaviour m, string message)
+        internal static void Send(MonoBehaviour m, string message)
         {
             var key = (m.GetType(), message);
             if (!messages.TryGetValue(key, out var method))

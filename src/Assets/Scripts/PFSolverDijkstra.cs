@@ -67,7 +67,7 @@ public static class PFSolverDijkstra
 		}
 
 		Creature occupier = tile.occupier;
-		if (!query.creatureBlocking || tile == query.targetTile || occupier == null || occupier.teamID == query.teamID)
+		if (!query.creatureBlocking || tile == query.targetTile || occupier == null)
 		{
 			return true;
 		}

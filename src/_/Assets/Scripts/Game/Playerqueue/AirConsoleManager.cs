@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.Networking;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,8 +63,10 @@ public class AirConsoleManager : MonoBehaviour {
         postMatch = false;
         for (int i = 0; i < GameSession.instance.players.Length; i++) {
             if (GameSession.instance.players[i] != null) {
-                // profile pictures can't be fetched here
-                playerProfileSprites[GetAirConsoleDeviceIdFromIrisIndex(i)] = ProfilePictureManager.instance.defaultSprite;
+                // the default picture until the player's own has loaded
+                int deviceId = GetAirConsoleDeviceIdFromIrisIndex(i);
+                playerProfileSprites[deviceId] = ProfilePictureManager.instance.defaultSprite;
+                StartCoroutine(LoadProfilePicture(GetUidFromIrisIndex(i), sprite => playerProfileSprites[deviceId] = sprite));
                 GameSession.instance.players[i].creature.CreatureDeath += OnPlayerDeath;
             }
         }
@@ -116,11 +119,19 @@ public class AirConsoleManager : MonoBehaviour {
     }
 
     public IEnumerator GetProfilePicFromUserId(string uid, Image image) {
-        string url = AirConsole.instance.GetProfilePicture(uid, 256);
-        yield return null;
-        // no web requests here: the download fails and the default picture is shown
-        AirConsoleDebugLog("Could not load profile picture " + url, DebugType.Log);
-        image.sprite = ProfilePictureManager.instance.defaultSprite;
+        return LoadProfilePicture(uid, sprite => image.sprite = sprite);
+    }
+
+    IEnumerator LoadProfilePicture(string uid, Action<Sprite> setSprite) {
+        UnityWebRequest www = UnityWebRequestTexture.GetTexture(AirConsole.instance.GetProfilePicture(uid, 256));
+        yield return www.SendWebRequest();
+        if (www.isNetworkError || www.isHttpError) {
+            AirConsoleDebugLog("Could not load profile picture " + www.url + ": " + www.error, DebugType.Log);
+            setSprite(ProfilePictureManager.instance.defaultSprite);
+        } else {
+            Texture2D texture = DownloadHandlerTexture.GetContent(www);
+            setSprite(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
+        }
     }
 
     int PlayerOf(int deviceId) {
