@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (keeps its parameters; no state machine runs: in its stead, stand-in
+// Stand-in for Unity's Animator (keeps its bool parameters; no state machine runs: in its stead, stand-in
 // machinery, loopClip loops while the bool parameter named by loopWhile is set, its events calling their
 // function on the GameObject's components; a MonoBehaviour here, a Behaviour in Unity, so that the stand-in
 // engine sends it Update), AnimationClip, AnimationEvent, AnimationCurve (Hermite evaluation over its keys,
@@ -11,16 +11,14 @@ namespace UnityEngine
     public class Animator : MonoBehaviour
     {
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        Dictionary<string, float> floats = new Dictionary<string, float>();
-        Dictionary<string, int> ints = new Dictionary<string, int>();
         float clipTime;
 
         public string loopWhile;
         public AnimationClip loopClip;
 
         public void SetBool(string name, bool value) { bools[name] = value; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public void SetInteger(string name, int value) { ints[name] = value; }
+        public void SetFloat(string name, float value) { }
+        public void SetInteger(string name, int value) { }
         // without a state machine nothing consumes a trigger: it stays set
         public void SetTrigger(string name) { bools[name] = true; }
 

@@ -23,7 +23,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-        static readonly PropertyValues globals = new PropertyValues();
 
         Shader() { }
 
@@ -35,7 +34,7 @@ namespace UnityEngine
             return id;
         }
 
-        public static void SetGlobalTexture(string name, Texture value) { globals.Set(name, value); }
+        public static void SetGlobalTexture(string name, Texture value) { }
     }
 
     public class Material : Object
@@ -189,14 +188,12 @@ namespace UnityEngine
 
     public sealed class LineRenderer : Renderer
     {
-        Vector3[] positions = { new Vector3(0, 0, 0), new Vector3(0, 0, 1) };
-
         public float startWidth { get; set; } = 1;
         public Color startColor { get; set; } = Color.white;
 
         public void SetWidth(float start, float end) { startWidth = start; }
         public void SetColors(Color start, Color end) { startColor = start; }
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public void SetPosition(int index, Vector3 position) { }
     }
 
     public sealed class Light : Behaviour
