@@ -107,6 +107,11 @@ public class AbilityTests
 		Assert.Equal("5,6 5,7 5,8", Shape(pistol.GetAffectedTiles(at, Direction.North, 3)));
 		arena[5, 7].type = TileType.Item;
 		Assert.Equal("5,6", Shape(pistol.GetAffectedTiles(at, Direction.North, 3)));
+		arena[5, 7].sourceRoom = new Room(new Vector2Int(5, 7), new Vector2Int(9, 9));   // a wall of a room not yet discovered
+		arena[5, 7].type = TileType.Wall;
+		Assert.Equal("5,6", Shape(pistol.GetAffectedTiles(at, Direction.North, 3)));
+		Assert.Equal("4,6*0.6 4,7*0.6 5,6 6,6*0.6 6,7*0.6", Shape(shotgun.GetAffectedTiles(at, Direction.North, 5)));
+		arena[5, 7].sourceRoom = arena[5, 6].sourceRoom;
 		arena[5, 7].type = TileType.Flat;
 
 		Assert.Equal("4,6*0.6 4,7*0.6 5,6 5,7 6,6*0.6 6,7*0.6", Shape(shotgun.GetAffectedTiles(at, Direction.North, 5)));
@@ -129,6 +134,7 @@ public class AbilityTests
 		Creature p1 = session.players[0].creature;
 		Ability buff = Get("AttackBuffAbility"), pistol = Get("PistolAbility"), freezeRay = Get("FreezeRayAbility");
 
+		Assert.False(p1.CanActivateAbility(null));
 		p1.currentBatteries = 0;
 		Assert.False(p1.CanActivateAbility(buff));
 		Assert.True(p1.CanActivateAbility(pistol));
@@ -158,14 +164,25 @@ public class AbilityTests
 		ui.PressSkip();
 		Assert.True(p1.CanActivateAbility(buff));
 
-		// a freeze ray freezes the first creature in its line
-		Creature enemy = session.GetCreatureTeam("Enemies")[0];
+		// a freeze ray (equipped over a cloak, which goes) freezes the first creature in its line
+		Creature enemy = session.GetCreatureTeam("Enemies")[0], other = session.GetCreatureTeam("Enemies")[1];
 		enemy.TeleportTo(session.currentBoard[p1.currentTile.position.x, p1.currentTile.position.y + 2]);
+		GameObject cloak = Equip(p1, "Cloak").gameObject;
 		Equip(p1, "Freeze Ray");
+		GameHarness.Frames(1);
+		Assert.True(cloak == null);
 		Act(p1, "ItemAbility", (int)Direction.North);
 		Assert.False(enemy.canMove || enemy.canAttack || enemy.canUseAbilities);
 		Assert.False(enemy.CanActivateAbility(pistol));
 		Assert.Null(p1.creatureItem.item);
+
+		// two creatures thawing at once both melt their ice away
+		other.AddEffect(EffectManager.instance.GetEffectByID("FreezeEffect"), p1);
+		GameObject[] ice = { enemy.activeEffects[0].persistentParticles, other.activeEffects[0].persistentParticles };
+		enemy.RemoveAllActiveEffects();
+		other.RemoveAllActiveEffects();
+		GameHarness.Wait(1.5f);
+		Assert.True(ice[0] == null && ice[1] == null);
 	}
 
 	[Fact]

@@ -38,6 +38,7 @@ public class BootAndMenuTests
 		List<string> typed = new List<string>();
 		GameHarness.RunUntil(() => { typed.Add(lines[0].text); return typed.Contains("") && lines[0].text == full; }, 4f);
 		Assert.Contains(typed, t => t.Length > 0 && t.Length < full.Length && full.StartsWith(t));
+		Assert.Equal(5, typed.Count(t => t != full));   // one step a frame: 6 letters at 38 a second
 		GameHarness.Wait(22f);
 		Assert.Equal(new[] { 0f, 0f, 0f, 1f }, lines.Select(l => l.GetComponent<CanvasGroup>().alpha));
 		Assert.Equal("Line 4", lines[3].text);

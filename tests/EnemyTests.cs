@@ -10,7 +10,7 @@ public class EnemyTests
 	[Fact]
 	public void AggroedEnemiesHuntAndHitThePlayer()
 	{
-		JobPlay.Start(1, 3);
+		JobPlay.Start(1, 26);
 		Creature player = JobPlay.P(0);
 		JobPlay.Move(Direction.North, Direction.North, Direction.North, Direction.North);
 		JobPlay.Move(Direction.West, Direction.West, Direction.North, Direction.West);

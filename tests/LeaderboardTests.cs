@@ -21,12 +21,12 @@ public class LeaderboardTests
 		GameHarness.Wait(10f);
 	}
 
-	// Alice and Bob finish one floor (the debug key A), then leave
+	// Alice and Bob finish one floor (as the debug key A does), then leave
 	static void AliceAndBobPlayOneFloor()
 	{
 		PhoneTests.JoinPhones("Alice uidA de", "Bob uidB us");
 		PhoneTests.StartPhones();
-		GameHarness.Key(KeyCode.A);
+		GameSession.instance.AdvanceSession();
 		GameHarness.RunUntil(() => GameSession.instance.level == 1 && GameSession.instance.turnCreature == GameSession.instance.players[0].creature, 60f);
 		LeaveAll(1, 2);
 	}
@@ -64,12 +64,13 @@ public class LeaderboardTests
 	{
 		AliceAndBobPlayOneFloor();
 
-		// Carol (France) plays alone and scores less: second in the world, first among her friends
-		NewGame(3, "Carol", "uidC", "fr");
+		// Carol (Kosovo, no flag of its own) plays alone and scores less: second in the world, first among her friends
+		NewGame(3, "Carol", "uidC", "xk");
 		GameHarness.RunUntil(() => PlayerQueueManager.instance.currentPlayers.Count > 0);
 		LeaveAll(3);
 		LeaderboardManager boards = LeaderboardManager.instance;
-		Assert.Equal(new[] { "1 Alice, Bob 1 Germany", "2 Carol 0 France" }, Shown(boards.globalFloorsList));
+		Assert.Equal(new[] { "1 Alice, Bob 1 Germany", "2 Carol 0 Kosovo" }, Shown(boards.globalFloorsList));
+		Assert.Same(boards.ac_defaultSprite, boards.globalFloorsList[1].icon.sprite);
 		Assert.Equal(new[] { "1 Carol 0" }, Shown(boards.friendsFloorsList));
 
 		// Dave leaves before the game lists its players: a score with no one's name, no friends list
@@ -77,7 +78,7 @@ public class LeaderboardTests
 		LeaveAll(4);
 		boards = LeaderboardManager.instance;
 		string[] world = Shown(boards.globalFloorsList);
-		Assert.Equal(new[] { "1 Alice, Bob 1 Germany", "2 Carol 0 France" }, world.Take(2));
+		Assert.Equal(new[] { "1 Alice, Bob 1 Germany", "2 Carol 0 Kosovo" }, world.Take(2));
 		Assert.StartsWith("2  0", world[2]);   // a tie shares the rank
 		Assert.Empty(Shown(boards.friendsFloorsList));
 		Assert.Equal("NO HIGHSCORES FOUND", boards.friendsFloorsLoading.loadingText.text);

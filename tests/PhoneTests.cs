@@ -7,10 +7,10 @@ using Xunit;
 public class PhoneTests
 {
 	// Boots on AirConsole, connects a phone per "NICK UID COUNTRY" (devices 1, 2, ...; the first is the
-	// master) and joins them, with the host's timing (so seed 1 gives the board of the host transcript).
+	// master) and joins them, with the host's timing (so seed 14 gives the board of the host transcript).
 	internal static void JoinPhones(params string[] phones)
 	{
-		GameHarness.Boot(PlatformManager.Platform.AirConsole);
+		GameHarness.Boot(PlatformManager.Platform.AirConsole, 14);
 		GameHarness.Frames(1);
 		for (int i = 0; i < phones.Length; i++)
 		{
@@ -58,17 +58,17 @@ public class PhoneTests
 		StartPhones();
 		Assert.Equal("ALICE", PlayerQueueManager.instance.playerQueueItems[0].PlayerName.text);
 
-		// Alice walks next to the chest (seed 1) from her phone; each phone picks an item
+		// Alice walks next to the chest (seed 14) from her phone; each phone picks an item
 		Walk(1, "NNNN");
 		Walk(1, "EEENE");
 		Assert.True(ItemCacheManager.instance.itemPromptOpen);
 		ItemCache chest = ItemCacheManager.instance.currentCache;
-		Send(2, "{action:'selectItem',index:3}");
+		Send(2, "{action:'selectItem',index:0}");
 		Send(1, "{action:'selectItem',index:1}");
 		Send(1, "{action:'confirmItems'}");
 		Assert.False(ItemCacheManager.instance.itemPromptOpen);
 		Assert.Same(chest.items[1], Creature(0).creatureGun.currentGunItem);
-		Assert.Same(chest.items[3], Creature(1).creatureGun.currentGunItem);
+		Assert.Same(chest.items[0], Creature(1).creatureGun.currentGunItem);
 
 		// the floor ends (as on the exit tiles): stat points, ready from both phones, the master continues
 		GameHarness.Wait(2f);
@@ -86,6 +86,13 @@ public class PhoneTests
 		Send(1, "{action:'continue'}");
 		GameHarness.RunUntil(() => GameSession.instance.sessionActive && GameSession.instance.turnCreature == Creature(0), 60f);
 		Assert.Equal(1, GameSession.instance.level);
+
+		// the next floor's post-match: a ready slides the start bar in again
+		Assert.Equal(0f, PostMatchManager.instance.startSlider.value);
+		GameSession.instance.RaiseEndSession();
+		Send(2, "{action:'ready'}");
+		GameHarness.Wait(1f);
+		Assert.Equal(1f, PostMatchManager.instance.startSlider.value);
 		Assert.Empty(GameHarness.Errors());
 	}
 
@@ -142,7 +149,7 @@ public class PhoneTests
 		Assert.Equal(aliceTile.position.y + 1, Creature(0).currentTile.position.y);
 
 		// on the next floor the dropped player is gone and Alice plays on
-		GameHarness.Key(KeyCode.A);
+		GameSession.instance.AdvanceSession();
 		GameHarness.RunUntil(() => GameSession.instance.players[1] == null && GameSession.instance.turnCreature == Creature(0), 60f);
 		Assert.Equal(1, GameSession.instance.level);
 		Assert.Empty(GameHarness.Errors());

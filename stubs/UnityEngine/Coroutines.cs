@@ -86,7 +86,7 @@ namespace UnityEngine
             resumeTime = 0;
             if (y is WaitForSeconds w) resumeTime = StandIn.Now + w.seconds;
             else if (y is Coroutine co) Wait(co);
-            else if (y is IEnumerator e) Wait(all.Find(x => x.routine == e && !x.done) ?? Start(owner, e, this));
+            else if (y is IEnumerator e) Wait(Start(owner, e, this)); // as in Unity, a nested coroutine steps it, even if another already does
         }
 
         void Wait(Coroutine co)

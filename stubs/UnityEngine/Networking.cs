@@ -15,7 +15,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         internal Texture2D texture;
 
@@ -41,6 +41,9 @@ namespace UnityEngine.Networking
             }
             return new UnityWebRequestAsyncOperation();
         }
+
+        // nothing native to release here; the downloaded texture is let go
+        public void Dispose() { texture = null; }
     }
 
     public static class UnityWebRequestTexture

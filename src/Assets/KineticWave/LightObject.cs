@@ -64,13 +64,16 @@ public class LightObject : MonoBehaviour {
 	{
 		color = _color;
 		matProps.SetColor(colorID, _color);
+		UpdateLight();
 	}
 	
 	public void ChangeIntensity(float _intensity)
 	{
 		intensity = _intensity;
+		activeIntensity = _intensity;
 		
 		matProps.SetColor(emissionID, GetEmissionColorFromIntensity(_intensity));
+		UpdateLight();
 	}
 
 	void UpdateLight(){

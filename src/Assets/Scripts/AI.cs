@@ -251,7 +251,7 @@ public class AI : MonoBehaviour
 
 	private void OnPlayerDestroy (Creature player)
 	{
-		UnsubscribeToPlayer(player);
+		RemoveKnownPlayer(player);
 	}
 
 	private void OnPlayerEndTurn ()
@@ -402,6 +402,7 @@ public class AI : MonoBehaviour
 
 			currentActionRoutine = currentGoal.AttemptGoal ();
 			yield return StartCoroutine (currentActionRoutine);
+			currentActionRoutine = null;
 
 			// attempt goal may choose an action which can change tile highlights
 			TileOutlineManager.instance.ResetAllTiles();

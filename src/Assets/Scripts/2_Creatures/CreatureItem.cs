@@ -7,7 +7,7 @@ public class CreatureItem : MonoBehaviour
   public void UnequipItem()
   {
     if (item == null) { return; }
-    Destroy(item);
+    Destroy(item.gameObject);
     item = null;
   }
 

@@ -67,8 +67,8 @@ public class ShotgunAbility : DamageAbility {
 					if (affected_tile.sourceRoom == null) {
 						affected_tile_hit = false;
 					} else if (!affected_tile.sourceRoom.discovered) {
-						//undiscovered rooms may not have tiles added or connections forged
-						affected_tile_hit = true;
+						//tiles of undiscovered rooms are not hit
+						affected_tile_hit = false;
 					}
 				}
 				//add tile to effect list

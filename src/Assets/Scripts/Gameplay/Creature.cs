@@ -45,8 +45,8 @@ public class Creature : MonoBehaviour {
 			return false;
 		}
 		set {
-			if (GameSession.instance != null) {
-				GameSession.instance.turnCreature = this;
+			if (GameSession.instance != null && (value || GameSession.instance.turnCreature == this)) {
+				GameSession.instance.turnCreature = value ? this : null;
 			}
 		}
 	}
@@ -230,7 +230,7 @@ public class Creature : MonoBehaviour {
 
 	public void ResetBatteries () {
 		if (_currentBatteries < (maxBatteries + GetStatValue(StatType.AbilityPower))) {
-			_currentBatteries = (maxBatteries + GetStatValue(StatType.AbilityPower));
+			currentBatteries = (maxBatteries + GetStatValue(StatType.AbilityPower));
 		}
 		print(_currentBatteries);
 	}
@@ -378,6 +378,9 @@ public class Creature : MonoBehaviour {
 	}
 
 	public bool CanActivateAbility (Ability ability) {
+		if (ability == null) {
+			return false;
+		}
 		if (ability.itemAbility && !canUseItems) {
 			return false;
 		}

@@ -12,6 +12,8 @@ public class AnimationIDPair {
 public class CreatureAnimator : MonoBehaviour {
 	public Animator animator;
 	public List<AnimationIDPair> idPairs;
+	Coroutine freezeRoutine;
+	Coroutine unFreezeRoutine;
 
 	void Start () {
 		if (animator != null) {
@@ -66,15 +68,19 @@ public class CreatureAnimator : MonoBehaviour {
 
 	public void Freeze () {
 		if (animator != null) {
-			StopCoroutine(UnFreezeRoutine());
-			StartCoroutine(FreezeRoutine());
+			if (unFreezeRoutine != null) {
+				StopCoroutine(unFreezeRoutine);
+			}
+			freezeRoutine = StartCoroutine(FreezeRoutine());
 		}
 	}
 
 	public void UnFreeze () {
 		if (animator != null) {
-			StopCoroutine(FreezeRoutine());
-			StartCoroutine(UnFreezeRoutine());
+			if (freezeRoutine != null) {
+				StopCoroutine(freezeRoutine);
+			}
+			unFreezeRoutine = StartCoroutine(UnFreezeRoutine());
 		}
 	}
 

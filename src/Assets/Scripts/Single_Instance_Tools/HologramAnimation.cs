@@ -27,7 +27,7 @@ public class HologramAnimation : MonoBehaviour
     {
         if (rotate)
         {
-            transform.Rotate(0, Random.value * speed, 0);
+            transform.Rotate(0, Time.deltaTime * speed, 0);
         }
 
         timer += Time.deltaTime;

@@ -143,7 +143,7 @@ public class EnemySpawner : MonoBehaviour
                 }
                 int placeAttempts = 0;
                 float threatLevelCount = 0;
-                while (threatLevelCount < threatLevel && placeAttempts < 1000 && enemyCount <= maxEnemies)
+                while (threatLevelCount < threatLevel && placeAttempts < 1000 && enemyCount < maxEnemies)
                 {
                     placeAttempts++;
                     int x = Random.Range(currentRoom.min.x+1, currentRoom.max.x-1);

@@ -335,7 +335,7 @@ public class GameSession : MonoBehaviour
 
 	private void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.A))
+		if (PlatformManager.IsUsingPlatform(PlatformManager.Platform.Debug) && Input.GetKeyDown(KeyCode.A))
 		{
 			AdvanceSession();
 		}

@@ -39,9 +39,13 @@ public class MainMenuManager : MonoBehaviour
     public bool storyStarted;
 
     bool initialJoin = false;
+    bool gameStarted = false;
     bool subscribedToPlayerConnections = false;
 
     int playersJoined = 0;
+
+    Coroutine slideInStartRoutine;
+    Coroutine slideOutStartRoutine;
 
     private void SubscribeToPlayerConnections()
     {
@@ -166,6 +170,11 @@ public class MainMenuManager : MonoBehaviour
 
     public void StartGame()
     {
+        if (gameStarted == true)
+        {
+            return;
+        }
+        gameStarted = true;
         StartCoroutine(FadeLoad());
     }
 
@@ -210,7 +219,7 @@ public class MainMenuManager : MonoBehaviour
         }
         else
         {
-            playerJoinText[newConnection.playerNumber].text = "PLAYER 1";
+            playerJoinText[newConnection.playerNumber].text = "PLAYER " + (newConnection.playerNumber + 1);
         }
 
         playerJoinText[newConnection.playerNumber].color = new Color(0f, 0f, 0f);
@@ -222,8 +231,11 @@ public class MainMenuManager : MonoBehaviour
 
         if (playersJoined == 1)
         {
-            StopCoroutine(SlideOutStart());
-            StartCoroutine(SlideInStart());
+            if (slideOutStartRoutine != null)
+            {
+                StopCoroutine(slideOutStartRoutine);
+            }
+            slideInStartRoutine = StartCoroutine(SlideInStart());
             infoText.text = "WAITING FOR PLAYER 1 TO START THE GAME";
 
             if (PlatformManager.IsUsingPlatform(PlatformManager.Platform.AirConsole))
@@ -247,8 +259,11 @@ public class MainMenuManager : MonoBehaviour
         playersJoined--;
         if (playersJoined == 0)
         {
-            StopCoroutine(SlideInStart());
-            StartCoroutine(SlideOutStart());
+            if (slideInStartRoutine != null)
+            {
+                StopCoroutine(slideInStartRoutine);
+            }
+            slideOutStartRoutine = StartCoroutine(SlideOutStart());
             infoText.text = "AT LEAST 1 PLAYER REQUIRED TO PLAY";
         }
     }

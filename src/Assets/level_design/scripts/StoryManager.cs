@@ -109,7 +109,7 @@ public class StoryManager : MonoBehaviour
             // Reveal each letter and create typewriter effect
             float typewriterLength = prologueLines[currentIndex].text.Length / 38f;
             IEnumerator currentTypewriter = Typewriter(prologueLines[currentIndex], typewriterLength);
-            StartCoroutine(currentTypewriter);
+            Coroutine typewriterRoutine = StartCoroutine(currentTypewriter);
 
             // Start glitching during typewriter
             glitchSpeed = 0.1f;
@@ -117,7 +117,7 @@ public class StoryManager : MonoBehaviour
             StartCoroutine(currentGlithOut);
 
             // Wait for typewriter
-            yield return currentTypewriter;
+            yield return typewriterRoutine;
 
             glitchSpeed = 0.5f;
 

@@ -195,6 +195,7 @@ public class FogOfWarMesh : MonoBehaviour
     public void HideRoom(int roomIndex)
     {
         roomFogs[roomIndex].SetActive(true);
+        roomFogs[roomIndex].GetComponent<Renderer>().material.SetFloat("_RevealAmount", revealCurve.Evaluate(0));
         minimapRoomFogs[roomIndex].SetActive(true);
     }
 

@@ -9,6 +9,7 @@ public class FreezeEffect : Effect
 	public AnimationCurve meltCurve = AnimationCurve.Linear(0, 0, 1, 1);
 
 	IEnumerator meltRoutine;
+	GameObject meltingObject;
 
 	public FreezeEffect()
 	{
@@ -31,10 +32,11 @@ public class FreezeEffect : Effect
 
 	public override void DestroyPersistant(GameObject persistantObject)
 	{
-		if (meltRoutine != null)
+		if (meltRoutine != null && meltingObject == persistantObject)
 		{
 			EffectManager.instance.StopCoroutine(meltRoutine);
 		}
+		meltingObject = persistantObject;
 		meltRoutine = MeltRoutine(persistantObject);
 		EffectManager.instance.StartCoroutine(meltRoutine);
 	}

@@ -45,7 +45,7 @@ public class Glitch : MonoBehaviour
             {
                 canvas.alpha = 1f - (Random.value * 0.5f);
             }
-            float randomWait = Random.Range(0, 2);
+            float randomWait = Random.Range(0f, 2f);
             yield return new WaitForSeconds(0.1f);
             canvas.alpha = 1;
             yield return new WaitForSeconds(randomWait);

@@ -194,7 +194,8 @@ public class LeaderboardManager : MonoBehaviour
             {
                 currentList[index].rank.text = dataArray[index]["ranks"]["world"].ToString();
             }
-            currentList[index].icon.sprite = countryFlags[dataArray[index]["location_country_code"].ToString().ToLower()];
+            Sprite flag;
+            currentList[index].icon.sprite = countryFlags.TryGetValue(dataArray[index]["location_country_code"].ToString().ToLower(), out flag) ? flag : ac_defaultSprite;
         }
         else
         {

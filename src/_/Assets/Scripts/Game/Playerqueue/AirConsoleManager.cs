@@ -123,14 +123,15 @@ public class AirConsoleManager : MonoBehaviour {
     }
 
     IEnumerator LoadProfilePicture(string uid, Action<Sprite> setSprite) {
-        UnityWebRequest www = UnityWebRequestTexture.GetTexture(AirConsole.instance.GetProfilePicture(uid, 256));
-        yield return www.SendWebRequest();
-        if (www.isNetworkError || www.isHttpError) {
-            AirConsoleDebugLog("Could not load profile picture " + www.url + ": " + www.error, DebugType.Log);
-            setSprite(ProfilePictureManager.instance.defaultSprite);
-        } else {
-            Texture2D texture = DownloadHandlerTexture.GetContent(www);
-            setSprite(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
+        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(AirConsole.instance.GetProfilePicture(uid, 256))) {
+            yield return www.SendWebRequest();
+            if (www.isNetworkError || www.isHttpError) {
+                AirConsoleDebugLog("Could not load profile picture " + www.url + ": " + www.error, DebugType.Log);
+                setSprite(ProfilePictureManager.instance.defaultSprite);
+            } else {
+                Texture2D texture = DownloadHandlerTexture.GetContent(www);
+                setSprite(Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
+            }
         }
     }
 

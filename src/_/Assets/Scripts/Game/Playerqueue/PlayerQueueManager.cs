@@ -85,7 +85,7 @@ public class PlayerQueueManager : MonoBehaviour {
             if (PlatformManager.IsUsingPlatform(PlatformManager.Platform.AirConsole)) {
                 playerQueueItems[i].PlayerName.text = AirConsoleManager.instance.GetAirConsoleNameFromIrisIndex(currentPlayers[index]).ToUpper();
             } else {
-                playerQueueItems[i].PlayerName.text = "PLAYER 0" + (index + 1).ToString();
+                playerQueueItems[i].PlayerName.text = "PLAYER 0" + (currentPlayers[index] + 1).ToString();
             }
 
             playerQueueItems[i].SetPlayerHealth();

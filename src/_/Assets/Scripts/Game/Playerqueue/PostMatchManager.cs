@@ -120,6 +120,7 @@ public class PostMatchManager : MonoBehaviour {
         playerOfRoundSlider.value = 0.0f;
         playerNameSlider.value = 0.0f;
         startSlider.value = 0.0f;
+        startSliding = false;
 
         postMatchCanvas.alpha = 0.0f;
         player.gameObject.SetActive(false);

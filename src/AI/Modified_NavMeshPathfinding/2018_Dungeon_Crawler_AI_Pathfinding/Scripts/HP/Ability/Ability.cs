@@ -329,7 +329,7 @@ public class Ability
                     }
                     else if (!tempTile.sourceRoom.discovered)
                     {
-                        validTile = true;
+                        validTile = false;
                     }
                 }
 
