@@ -152,13 +152,13 @@ public class FogOfWarMesh : MonoBehaviour
         {
             Room room = board.rooms[i];
 
-            GameObject roomFog = Instantiate(roomFogPrefab, new Vector3(room.min.x, 0, room.min.y), Quaternion.identity) as GameObject;
+            GameObject roomFog = Instantiate(roomFogPrefab, new Vector3(room.min.x, 0, room.min.y), Quaternion.identity);
             roomFog.transform.localScale = new Vector3(room.max.x - room.min.x + 1, 1, room.max.y - room.min.y + 1);
             roomFog.transform.parent = transform;
 
             roomFogs.Add(roomFog);
 
-            GameObject minimapRoomFog = Instantiate(minimapRoomFogPrefab, new Vector3(room.min.x, 0, room.min.y), Quaternion.identity) as GameObject;
+            GameObject minimapRoomFog = Instantiate(minimapRoomFogPrefab, new Vector3(room.min.x, 0, room.min.y), Quaternion.identity);
             minimapRoomFog.transform.localScale = new Vector3(room.max.x - room.min.x + 1, 1, room.max.y - room.min.y + 1);
             minimapRoomFog.transform.parent = minimapFogParent;
 

@@ -24,14 +24,14 @@ public class BoardSpawner : MonoBehaviour
         {
             //Set up objects to own room groups
             RoomGroup currentGroup = board.roomGroups[i];
-            GameObject newGroupObject = Instantiate(roomGroupPrefab, new Vector3(currentGroup.rooms[0].center.x, 0, currentGroup.rooms[0].center.y), Quaternion.identity) as GameObject;
+            GameObject newGroupObject = Instantiate(roomGroupPrefab, new Vector3(currentGroup.rooms[0].center.x, 0, currentGroup.rooms[0].center.y), Quaternion.identity);
             newGroupObject.transform.parent = board.transform;
             currentGroup.groupObject = newGroupObject;
         }
         for (int i = 0; i < board.rooms.Count; i++)
         {
             Room currentRoom = board.rooms[i];
-            GameObject newRoom = Instantiate(roomPrefab, new Vector3(currentRoom.center.x, 0, currentRoom.center.y), Quaternion.identity) as GameObject;
+            GameObject newRoom = Instantiate(roomPrefab, new Vector3(currentRoom.center.x, 0, currentRoom.center.y), Quaternion.identity);
             newRoom.transform.parent = currentRoom.roomGroup.groupObject.transform;
             currentRoom.boardObject = newRoom;
             newRoom.GetComponent<RoomObject>().room = currentRoom;
@@ -46,7 +46,7 @@ public class BoardSpawner : MonoBehaviour
                 Quaternion newRotation = Quaternion.Euler(0, Tile.DirectionToRotation(currentObject.direction), 0);
                 Vector3 positionToPlace = new Vector3(currentObject.position.x, 0, currentObject.position.y) + currentObject.offset;
                 GameObject newTile =
-                    Instantiate(currentObject.prefab, positionToPlace, newRotation, board.transform) as GameObject;
+                    Instantiate(currentObject.prefab, positionToPlace, newRotation, board.transform);
                 Room parentRoom = board.rooms.Find((Room r) =>
                 {
                     return currentObject.position.x <= r.max.x && currentObject.position.x >= r.min.x - 1
@@ -77,7 +77,7 @@ public class BoardSpawner : MonoBehaviour
                     worldPosition.z += 0.5f;
                 }
                 GameObject newDoor =
-                    Instantiate(doorPrefab, worldPosition, Quaternion.Euler(0, Tile.DirectionToRotation(currentDoor.direction), 0)) as GameObject;
+                    Instantiate(doorPrefab, worldPosition, Quaternion.Euler(0, Tile.DirectionToRotation(currentDoor.direction), 0));
                 newDoor.transform.parent= currentDoor.sourceRoom.boardObject.transform;
                 currentDoor.doorObject = newDoor.GetComponent<DoorObject>();
                 currentDoor.linkedDoor.doorObject = currentDoor.doorObject;
@@ -106,12 +106,12 @@ public class BoardSpawner : MonoBehaviour
 
 
         endingElevatorObject =
-            Instantiate(teleporterPrefab, positionToSpawn, Quaternion.Euler(0, Tile.DirectionToRotation(lastRoom.direction) + 180, 0)) as GameObject;
+            Instantiate(teleporterPrefab, positionToSpawn, Quaternion.Euler(0, Tile.DirectionToRotation(lastRoom.direction) + 180, 0));
         endingElevatorObject.transform.parent = lastRoom.boardObject.GetComponent<RoomObject>().propParent.transform;
         endingElevatorObject.GetComponent<ElevatorRoom>().PlayOutro();
         Room startingRoom = board.rooms[0];
             startingElevatorObject =
-            Instantiate(startingElevatorPrefab, new Vector3(startingRoom.min.x + 1.5f, 0, startingRoom.min.y + 1.5f), Quaternion.identity) as GameObject;
+            Instantiate(startingElevatorPrefab, new Vector3(startingRoom.min.x + 1.5f, 0, startingRoom.min.y + 1.5f), Quaternion.identity);
         startingElevatorObject.transform.parent= startingRoom.boardObject.GetComponent<RoomObject>().propParent.transform;
     }
 
@@ -120,7 +120,7 @@ public class BoardSpawner : MonoBehaviour
         for (int i = 0; i < board.rooms.Count; i++)
         {
             Room currentRoom = board.rooms[i];
-            GameObject newRoom = Instantiate(roomPrefab, new Vector3(currentRoom.center.x, 0, currentRoom.center.y), Quaternion.identity) as GameObject;
+            GameObject newRoom = Instantiate(roomPrefab, new Vector3(currentRoom.center.x, 0, currentRoom.center.y), Quaternion.identity);
             newRoom.transform.parent = board.transform;
             currentRoom.boardObject = newRoom;
             for (int x = currentRoom.min.x - 1; x < currentRoom.max.x + 1; x++)
@@ -150,7 +150,7 @@ public class BoardSpawner : MonoBehaviour
                         else if (tile3Occupied) rotationToPlace.y = 0;
                         else if (tile2Occupied) rotationToPlace.y = 90;
                         GameObject newTile =
-                            Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace)) as GameObject;
+                            Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace));
                         newTile.transform.parent = newRoom.transform;
                     }
                     else if (occupiedCount == 2)
@@ -172,9 +172,9 @@ public class BoardSpawner : MonoBehaviour
                             }
 
                             GameObject newTile1 =
-                                Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace1)) as GameObject;
+                                Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace1));
                             GameObject newTile2 =
-                                Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace2)) as GameObject;
+                                Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace2));
                             newTile1.transform.parent = newRoom.transform;
                             newTile2.transform.parent = newRoom.transform;
                         }
@@ -188,7 +188,7 @@ public class BoardSpawner : MonoBehaviour
                             else if (tile3Occupied && tile2Occupied) rotationToPlace.y = 90;
 
                             GameObject newTile =
-                                Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace)) as GameObject;
+                                Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace));
                             newTile.transform.parent = newRoom.transform;
                         }
                     }
@@ -202,7 +202,7 @@ public class BoardSpawner : MonoBehaviour
                         else if (!tile2Occupied) rotationToPlace.y = 270;
 
                         GameObject newTile =
-                            Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace)) as GameObject;
+                            Instantiate(tileToPlace, new Vector3(x + 0.5f, currentTile.yPosition, y + 0.5f), Quaternion.Euler(rotationToPlace));
                         newTile.transform.parent = newRoom.transform;
                     }
 
@@ -213,12 +213,12 @@ public class BoardSpawner : MonoBehaviour
                         Vector3 rotation = new Vector3(0, Tile.DirectionToRotation(currentTile.direction), 0);
                         GameObject tileToPlace = GetPrefabByID("Floor", currentTile, currentRoom);
                         GameObject newTile =
-                           Instantiate(tileToPlace, new Vector3(x, currentTile.yPosition, y), Quaternion.Euler(rotation)) as GameObject;
+                           Instantiate(tileToPlace, new Vector3(x, currentTile.yPosition, y), Quaternion.Euler(rotation));
                         if (currentTile.type == TileType.Door)
                         {
                             GameObject doorToPlace = GetPrefabByID("Door", currentTile, currentRoom);
                             GameObject newDoor =
-                                    Instantiate(doorToPlace, new Vector3(x, currentTile.yPosition, y), Quaternion.Euler(rotation)) as GameObject;
+                                    Instantiate(doorToPlace, new Vector3(x, currentTile.yPosition, y), Quaternion.Euler(rotation));
                             Door currentDoor = (Door)currentTile;
                             if (currentDoor.sourceRoom.boardObject != null)
                             {

@@ -41,7 +41,7 @@ public class ChestSpawner : MonoBehaviour
                         tileToPlace.isProp = true;
                         tileToPlace.type = TileType.Item;
                         GameObject newPickup =
-                            Instantiate(chestPrefab, tileToPlace.GetWorldPosition(), Quaternion.identity) as GameObject;
+                            Instantiate(chestPrefab, tileToPlace.GetWorldPosition(), Quaternion.identity);
                         ItemCache chest = newPickup.GetComponent<ItemCache>();
                         chest.currentTile = tileToPlace;
                         chest.PickItems();

@@ -192,7 +192,7 @@ public class EnemySpawner : MonoBehaviour
     public GameObject SpawnEnemy(GameObject enemyPrefab, Tile tile, int colorIndex)
     {
         GameObject newEnemy =
-            Instantiate(enemyPrefab, tile.GetWorldPosition(), Quaternion.identity) as GameObject;
+            Instantiate(enemyPrefab, tile.GetWorldPosition(), Quaternion.identity);
         newEnemy.GetComponent<AI>().SetColor((CreatureColor)colorIndex);
         newEnemy.transform.parent = enemyParent;
         Creature newCreature = newEnemy.GetComponent<Creature>();

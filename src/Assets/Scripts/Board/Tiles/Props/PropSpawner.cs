@@ -339,7 +339,7 @@ public class PropSpawner : MonoBehaviour
         float rotation = Tile.DirectionToRotation(propObject.direction);
         rotation += Random.Range(-propObject.propPrefab.randomRotationRange, propObject.propPrefab.randomRotationRange);
 
-        GameObject prop = Instantiate(propObject.propPrefab.prefab, new Vector3(propObject.worldPosition.x, 0, propObject.worldPosition.y), Quaternion.Euler(0, rotation, 0)) as GameObject;
+        GameObject prop = Instantiate(propObject.propPrefab.prefab, new Vector3(propObject.worldPosition.x, 0, propObject.worldPosition.y), Quaternion.Euler(0, rotation, 0));
         prop.transform.parent = propObject.room.boardObject.GetComponent<RoomObject>().propParent.transform;
 
         if (GameSession.instance.level >= 3 && Random.value < Mathf.Clamp(Map.map(GameSession.instance.level, 3, 7, 0.25f, 0.75f), 0, 0.75f))
@@ -354,7 +354,7 @@ public class PropSpawner : MonoBehaviour
 
     public void SpawnWallProp(GameObject prefab, Direction direction, Vector2Int position, Room room)
     {
-        GameObject prop = Instantiate(prefab, new Vector3(position.x, 0, position.y), Quaternion.Euler(0, Tile.DirectionToRotation(direction), 0), room.boardObject.GetComponent<RoomObject>().propParent.transform) as GameObject;
+        GameObject prop = Instantiate(prefab, new Vector3(position.x, 0, position.y), Quaternion.Euler(0, Tile.DirectionToRotation(direction), 0), room.boardObject.GetComponent<RoomObject>().propParent.transform);
 
         if (GameSession.instance.level >= 3 && Random.value < Mathf.Clamp(Map.map(GameSession.instance.level, 3, 7, 0.25f, 0.75f), 0, 0.75f))
         {
@@ -375,7 +375,7 @@ public class PropSpawner : MonoBehaviour
             float rotation = Tile.DirectionToRotation(propObject.direction);
             rotation += Random.Range(-propObject.propPrefab.randomRotationRange, propObject.propPrefab.randomRotationRange);
 
-            GameObject prop = Instantiate(propObject.propPrefab.prefab, new Vector3(propObject.worldPosition.x, 0, propObject.worldPosition.y), Quaternion.Euler(0, rotation, 0)) as GameObject;
+            GameObject prop = Instantiate(propObject.propPrefab.prefab, new Vector3(propObject.worldPosition.x, 0, propObject.worldPosition.y), Quaternion.Euler(0, rotation, 0));
             prop.transform.parent = propObject.room.boardObject.GetComponent<RoomObject>().propParent.transform;
 
             if (GameSession.instance.level >= 3 && Random.value < Mathf.Clamp(Map.map(GameSession.instance.level, 3, 8, 0.2f, 0.75f), 0, 0.75f))
