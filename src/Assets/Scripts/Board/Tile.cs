@@ -14,10 +14,10 @@ public class Tile
     public bool isProp;
     public string prefabSetName;
 
-    public Tile(Vector2Int newPosition, TileType newHeight, float newYPosition = 0, Direction newDirection = Direction.North)
+    public Tile(Vector2Int newPosition, TileType newType, float newYPosition = 0, Direction newDirection = Direction.North)
     {
         position = newPosition;
-        type = newHeight;
+        type = newType;
         yPosition = newYPosition;
         direction = newDirection;
     }

@@ -9,7 +9,7 @@ public class Door : Tile
 
     public Door linkedDoor;
 
-    public Door(Vector2Int newPosition, TileType newHeight, float newYPosition = 0, Direction newDirection = Direction.North) : base(newPosition, newHeight, newYPosition, newDirection)
+    public Door(Vector2Int newPosition, TileType newType, float newYPosition = 0, Direction newDirection = Direction.North) : base(newPosition, newType, newYPosition, newDirection)
     {
 
     }
