@@ -236,10 +236,10 @@ public class BoardGenerator : MonoBehaviour
                         board.doors.Add(door);
                         board.doors.Add(linkedDoor);
 
-                        RoomGroup sourceGroup = new RoomGroup();
-                        sourceGroup.rooms.Add(newRoom);
-                        newRoom.roomGroup = sourceGroup;
-                        board.roomGroups.Add(sourceGroup);
+                        RoomGroup newGroup = new RoomGroup();
+                        newGroup.rooms.Add(newRoom);
+                        newRoom.roomGroup = newGroup;
+                        board.roomGroups.Add(newGroup);
                     }
                     else
                     {
