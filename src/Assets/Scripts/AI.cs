@@ -335,7 +335,7 @@ public class AI : MonoBehaviour
 
 	private void InitUI ()
 	{
-		GameObject obj = Instantiate(creatureUIPrefab, uiHolder.position, Quaternion.identity) as GameObject;
+		GameObject obj = Instantiate(creatureUIPrefab, uiHolder.position, Quaternion.identity);
 		obj.transform.SetParent(uiHolder);
 		creatureUI = obj.GetComponent<CreatureHealthUI>();
 		creatureUI.creature = creature;

@@ -190,7 +190,7 @@ public class Ability
     {
         if (particlePrefab != null)
         {
-            GameObject theParticles = UnityEngine.Object.Instantiate(particlePrefab, position, Quaternion.Euler(0f, Tile.DirectionToRotation(direction), 0f)) as GameObject;
+            GameObject theParticles = UnityEngine.Object.Instantiate(particlePrefab, position, Quaternion.Euler(0f, Tile.DirectionToRotation(direction), 0f));
 
             if (tintParticlesToDamageColor)
             {
@@ -205,7 +205,7 @@ public class Ability
     {
         if (positionalParticlePrefab != null)
         {
-            GameObject theParticles = UnityEngine.Object.Instantiate(positionalParticlePrefab, position, Quaternion.Euler(0f, Tile.DirectionToRotation(direction), 0f)) as GameObject;
+            GameObject theParticles = UnityEngine.Object.Instantiate(positionalParticlePrefab, position, Quaternion.Euler(0f, Tile.DirectionToRotation(direction), 0f));
 
             if (tintParticlesToDamageColor)
             {
@@ -220,7 +220,7 @@ public class Ability
     {        
         if (lineRendererPrefab != null)
         {
-            GameObject theLineRenderer = UnityEngine.Object.Instantiate(lineRendererPrefab, pointA, Quaternion.identity) as GameObject;
+            GameObject theLineRenderer = UnityEngine.Object.Instantiate(lineRendererPrefab, pointA, Quaternion.identity);
             LineRendererAnimator lra = theLineRenderer.GetComponent<LineRendererAnimator>();
             
             if (tintParticlesToDamageColor)
@@ -366,7 +366,7 @@ public class Ability
         {
             if (Vector2Int.Equivalent(affectedTiles[i].tile.position, targetTile.position))
             {
-                damageAmount = (float)affectedTiles[i].affectedTilePosition.splashRatio;
+                damageAmount = affectedTiles[i].affectedTilePosition.splashRatio;
                 return true;
             }
         }

@@ -109,7 +109,7 @@ public class Goal_FindAbilityVantage : Goal{
             for (int i = 0; i < attackableTiles.Count; i++)
             {
                 PFPath attackPath = _myAI.GetPath(attackableTiles[i], true);
-                currentDistance = attackPath == null ? int.MaxValue : (int)attackPath.distance;
+                currentDistance = attackPath == null ? int.MaxValue : attackPath.distance;
 
                 if (currentDistance < distance)
                 {
@@ -137,7 +137,7 @@ public class Goal_FindAbilityVantage : Goal{
             {
                 query.startTile = pathableTiles[i];
                 PFPath potentialPath = PFSolverDijkstra.Pathfind(query);
-                currentDistance = potentialPath == null ? int.MaxValue : (int)potentialPath.distance;
+                currentDistance = potentialPath == null ? int.MaxValue : potentialPath.distance;
                 
 
                 if (currentDistance < distance)
@@ -230,7 +230,7 @@ public class Goal_FindAbilityVantage : Goal{
 
                         if (PlatformManager.IsUsingPlatform(PlatformManager.Platform.Debug) && debugCylinder != null)
                         {
-                            GameObject debugCube = (GameObject)Instantiate(debugCylinder);
+                            GameObject debugCube = Instantiate(debugCylinder);
                             debugCube.transform.position = tempTiles[j].GetWorldPosition();
                             Vector3 newScale = Vector3.one * 0.5f;
                             newScale.y = 0.25f;

@@ -58,7 +58,7 @@ public class Goal_MoveToTargetTile : Goal {
             {
                 for (int i = 0; i < newPath.tiles.Count; i++)
                 {
-                    GameObject pathCube = (GameObject)Instantiate(debugCube);
+                    GameObject pathCube = Instantiate(debugCube);
                     pathCube.transform.position = newPath.tiles[i].GetWorldPosition();
                     pathCube.transform.localScale = Vector3.one * 0.25f;
                     pathCube.GetComponent<Renderer>().material.color = Color.red;

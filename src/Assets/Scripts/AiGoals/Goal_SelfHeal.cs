@@ -32,7 +32,7 @@ public class Goal_SelfHeal : Goal{
     public override bool GoalComplete()
     {
         _myAI.goalStatus = "GoalComplete SelfHeal";
-        _myAI.abilityParameters[abilityIndex][1] = ((float)percentToHeal / 1.5f) * (float)_myAI.creature.GetMaxHealthValue(true);
+        _myAI.abilityParameters[abilityIndex][1] = (percentToHeal / 1.5f) * (float)_myAI.creature.GetMaxHealthValue(true);
 
         if (!_myAI.creature.canUseAbilities)
         {

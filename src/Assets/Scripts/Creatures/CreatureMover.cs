@@ -96,7 +96,7 @@ public class CreatureMover : MonoBehaviour {
         while (arrowObjects.Count < tileList.Count && arrowSafetyValve < 1000)
         {
             arrowSafetyValve++;
-            var newArrow = Instantiate(arrowObjectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var newArrow = Instantiate(arrowObjectPrefab, Vector3.zero, Quaternion.identity);
             newArrow.transform.parent = transform;
             arrowObjects.Add(newArrow);
         }
