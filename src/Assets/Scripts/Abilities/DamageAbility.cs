@@ -13,8 +13,8 @@ public class DamageAbility : Ability {
 
 	public float CalculateStatMultiplier(Creature sourceCreature) {
 		float stat_multiplier = 1f;
-		float num_stats = sourceCreature.GetStatValue (statType, true);
-		for (int j = 0; j < num_stats - 1; j++) {
+		float stat_value = sourceCreature.GetStatValue (statType, true);
+		for (int j = 0; j < stat_value - 1; j++) {
 			stat_multiplier *= statMultiplier;
 		}
 		return stat_multiplier;

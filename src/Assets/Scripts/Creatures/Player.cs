@@ -51,7 +51,7 @@ public class Player : MonoBehaviour
   public Color[] playerColors;
 
   public Creature creature;
-  int num = -1;
+  int playerNumber = -1;
 
   public void Awake()
   {
@@ -65,7 +65,7 @@ public class Player : MonoBehaviour
 
   public void SetModels(int playerNum)
   {
-    num = playerNum;
+    playerNumber = playerNum;
     for (int i = 0; i < heads.Count; i++)
     {
       if (i == playerNum)
