@@ -216,7 +216,7 @@ public class Creature : MonoBehaviour {
 		ringActive = true;
 
 		if (creatureUI == null) {
-			GameObject uiGO = Instantiate(creatureUIPrefab, creatureUIHolder.position, Quaternion.identity) as GameObject;
+			GameObject uiGO = Instantiate(creatureUIPrefab, creatureUIHolder.position, Quaternion.identity);
 			uiGO.transform.SetParent(creatureUIHolder);
 			creatureUI = uiGO.GetComponent<CreatureHealthUI>();
 			creatureUI.creature = this;
@@ -522,7 +522,7 @@ public class Creature : MonoBehaviour {
 				}
 			}
 			if (reviveParticle != null) {
-				GameObject reviveGO = Instantiate(reviveParticle, transform.position, Quaternion.identity) as GameObject;
+				GameObject reviveGO = Instantiate(reviveParticle, transform.position, Quaternion.identity);
 				Destroy(reviveGO, 6);
 			}
 			if (reviveClip != null) {

@@ -65,7 +65,7 @@ public class TileOutlineManager : MonoBehaviour
 
 	void AddOutline(GameObject prefab, Tile tile)
 	{
-		GameObject outline = Instantiate(prefab, tile.GetWorldPosition(), Quaternion.identity) as GameObject;
+		GameObject outline = Instantiate(prefab, tile.GetWorldPosition(), Quaternion.identity);
 		outline.transform.parent = transform;
 		tileOutlines.Add(outline);
 	}

@@ -78,7 +78,7 @@ public class Effect
 	{
 		if(persistentParticlePrefab != null)
 		{
-			GameObject persistentParticles = UnityEngine.Object.Instantiate(persistentParticlePrefab, parent.position, parent.rotation) as GameObject;
+			GameObject persistentParticles = UnityEngine.Object.Instantiate(persistentParticlePrefab, parent.position, parent.rotation);
 			persistentParticles.transform.parent = parent;
 			if (useCreatureDamageColor)
 			{
@@ -93,7 +93,7 @@ public class Effect
 	{
 		if(particlePrefab != null)
 		{
-			GameObject particles = UnityEngine.Object.Instantiate(particlePrefab, position, rotation) as GameObject;
+			GameObject particles = UnityEngine.Object.Instantiate(particlePrefab, position, rotation);
 			if (useCreatureDamageColor)
 			{
 				ParticleTinter.instance.TintParticles(particles.transform, (int)sourceCreature.damageColor);
