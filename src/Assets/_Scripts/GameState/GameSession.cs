@@ -228,7 +228,7 @@ public class GameSession : MonoBehaviour
 		InitializeEnemies();
 
 		// add players
-		for (int p = 0; p < (int)PlayerConnectionManager.instance.maxPlayers; p++)
+		for (int p = 0; p < PlayerConnectionManager.instance.maxPlayers; p++)
 		{
 			if (PlayerConnectionManager.instance.GetConnectionFromPlayerNumber(p) != null)
 			{
@@ -655,12 +655,12 @@ public class GameSession : MonoBehaviour
 	public void ClearEnemies()
 	{
 		List<Creature> enemyCreatures = GetCreatureTeam("Enemies");
-		Creature chestEnemy = null;
+		Creature enemyCreature = null;
 		for (int i = enemyCreatures.Count - 1; i >= 0; i--)
 		{
-			chestEnemy = enemyCreatures[i];
-			allCreatures.Remove(chestEnemy);
-			Destroy(chestEnemy.gameObject);
+			enemyCreature = enemyCreatures[i];
+			allCreatures.Remove(enemyCreature);
+			Destroy(enemyCreature.gameObject);
 		}
 		creatureTeams.Find(t => t.teamID == "Enemies").creatures = new List<Creature>();
 	}
@@ -706,7 +706,7 @@ public class GameSession : MonoBehaviour
 			tile = GetStartingTile(playerNum);
 		}
 
-		GameObject newPlayerObject = Instantiate(playerPrefab, tile.GetWorldPosition(), Quaternion.identity) as GameObject;
+		GameObject newPlayerObject = Instantiate(playerPrefab, tile.GetWorldPosition(), Quaternion.identity);
 		newPlayerObject.transform.parent = playersParent;
 		Creature newCreature = newPlayerObject.GetComponent<Creature>();
 		MaterialAssigner assigner = newPlayerObject.GetComponent<MaterialAssigner>();
