@@ -128,9 +128,9 @@ public class LeaderboardManager : MonoBehaviour
         nicknames.Add("Player04");
         test.Add("nicknames", nicknames);
         JArray ranks = new JArray();
-        JObject blah = new JObject();
-        blah.Add("world", 1);
-        ranks.Add(blah);
+        JObject worldRank = new JObject();
+        worldRank.Add("world", 1);
+        ranks.Add(worldRank);
         test.Add("ranks", ranks);
         test.Add("location_country_code", "us");
 
@@ -294,8 +294,7 @@ public class LeaderboardManager : MonoBehaviour
 
     private IEnumerator FadeInListing()
     {
-        LeaderboardElement[] tempList = currentList;
-        foreach (LeaderboardElement element in tempList)
+        foreach (LeaderboardElement element in currentList)
         {
             if (element.gameObject.activeSelf)
             {
