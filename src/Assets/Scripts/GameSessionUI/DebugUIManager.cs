@@ -575,42 +575,42 @@ public class DebugUIManager : MonoBehaviour
         int playerIndex = 0;
         StatType statType = StatType.HP;
 
-        string[] temp = statInfo.Split('_');
+        string[] parts = statInfo.Split('_');
 
-        if (temp[0] == StatType.HP.ToString())
+        if (parts[0] == StatType.HP.ToString())
         {
             statType = StatType.HP;
         }
-        else if (temp[0] == StatType.Speed.ToString())
+        else if (parts[0] == StatType.Speed.ToString())
         {
             statType = StatType.Speed;
         }
-        else if (temp[0] == StatType.Range.ToString())
+        else if (parts[0] == StatType.Range.ToString())
         {
             statType = StatType.Range;
         }
-        else if (temp[0] == StatType.GunPower.ToString())
+        else if (parts[0] == StatType.GunPower.ToString())
         {
             statType = StatType.GunPower;
         }
-        else if (temp[0] == StatType.AbilityPower.ToString())
+        else if (parts[0] == StatType.AbilityPower.ToString())
         {
             statType = StatType.AbilityPower;
         }
 
-        if (temp[1] == "0")
+        if (parts[1] == "0")
         {
             playerIndex = 0;
         }
-        else if (temp[1] == "1")
+        else if (parts[1] == "1")
         {
             playerIndex = 1;
         }
-        else if (temp[1] == "2")
+        else if (parts[1] == "2")
         {
             playerIndex = 2;
         }
-        else if (temp[1] == "3")
+        else if (parts[1] == "3")
         {
             playerIndex = 3;
         }
@@ -634,15 +634,15 @@ public class DebugUIManager : MonoBehaviour
         {
             Player player = playerCreature.GetComponent<Player>();
 
-            int temp = 0;
+            int pointsSpent = 0;
 
             for (int i = 0; i < playerUpgradeStats[playerIndex].stats.Length; i++)
             {
                 playerCreature.stats[i].value += playerUpgradeStats[playerIndex].stats[i].value;
-                temp += playerUpgradeStats[playerIndex].stats[i].value;
+                pointsSpent += playerUpgradeStats[playerIndex].stats[i].value;
             }
 
-            playerCreature.numStatsIncreased += temp;
+            playerCreature.numStatsIncreased += pointsSpent;
 
             int availablePoints = GetAvailableStatPoints(playerIndex);
 
@@ -664,14 +664,14 @@ public class DebugUIManager : MonoBehaviour
         {
             Player player = playerCreature.GetComponent<Player>();
 
-            int temp = 0;
+            int pointsSpent = 0;
 
             for (int i = 0; i < playerUpgradeStats[playerIndex].stats.Length; i++)
             {
-                temp += playerUpgradeStats[playerIndex].stats[i].value;
+                pointsSpent += playerUpgradeStats[playerIndex].stats[i].value;
             }
 
-            if (temp >= player.statPoints)
+            if (pointsSpent >= player.statPoints)
             {
                 return false;
             }
@@ -743,11 +743,11 @@ public class DebugUIManager : MonoBehaviour
 
     public void UpdateStatTextGroups(int playerNum)
     {
-        StatPointValueTextGroup temp = statPointValueTextGroups[playerNum];
+        StatPointValueTextGroup textGroup = statPointValueTextGroups[playerNum];
 
-        for (int i = 0; i < temp.statPointValueText.Count; i++)
+        for (int i = 0; i < textGroup.statPointValueText.Count; i++)
         {
-            temp.statPointValueText[i].text = temp.statTypeNames[i] + GetUpgradedStatValue(playerNum, temp.statTypes[i]);
+            textGroup.statPointValueText[i].text = textGroup.statTypeNames[i] + GetUpgradedStatValue(playerNum, textGroup.statTypes[i]);
         }
     }
 
@@ -763,14 +763,14 @@ public class DebugUIManager : MonoBehaviour
         {
             Player player = playerCreature.GetComponent<Player>();
 
-            int temp = 0;
+            int pointsSpent = 0;
 
             for (int i = 0; i < playerUpgradeStats[playerIndex].stats.Length; i++)
             {
-                temp += playerUpgradeStats[playerIndex].stats[i].value;
+                pointsSpent += playerUpgradeStats[playerIndex].stats[i].value;
             }
 
-            return player.statPoints - temp;
+            return player.statPoints - pointsSpent;
         }
     }
 
