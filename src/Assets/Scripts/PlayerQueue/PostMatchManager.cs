@@ -213,29 +213,29 @@ public class PostMatchManager : MonoBehaviour {
             }
         }
         players.Sort((Creature x, Creature y) => y.kills.CompareTo(x.kills));
-        float highestKillsValue = players[0].kills;
-        if (highestKillsValue < 1.0f) {
-            highestKillsValue = 1.0f;
+        float highestValue = players[0].kills;
+        if (highestValue < 1.0f) {
+            highestValue = 1.0f;
         }
         for (int i = 0; i < players.Count; i++) {
-            playerValues[players[i].playerIndex] += Map.map((float)players[i].kills, 0.0f, highestKillsValue, 0.0f, 1.0f);
+            playerValues[players[i].playerIndex] += Map.map((float)players[i].kills, 0.0f, highestValue, 0.0f, 1.0f);
         }
 
         players.Sort((Creature x, Creature y) => y.totalDamageDone.CompareTo(x.totalDamageDone));
-        highestKillsValue = players[0].totalDamageDone;
-        if (highestKillsValue < 1.0f) {
-            highestKillsValue = 1.0f;
+        highestValue = players[0].totalDamageDone;
+        if (highestValue < 1.0f) {
+            highestValue = 1.0f;
         }
         for (int i = 0; i < players.Count; i++) {
-            playerValues[players[i].playerIndex] += Map.map((float)players[i].totalDamageDone, 0.0f, highestKillsValue, 0.0f, 1.0f);
+            playerValues[players[i].playerIndex] += Map.map((float)players[i].totalDamageDone, 0.0f, highestValue, 0.0f, 1.0f);
         }
         players.Sort((Creature x, Creature y) => y.totalHealed.CompareTo(x.totalHealed));
-        highestKillsValue = players[0].totalHealed;
-        if (highestKillsValue < 1.0f) {
-            highestKillsValue = 1.0f;
+        highestValue = players[0].totalHealed;
+        if (highestValue < 1.0f) {
+            highestValue = 1.0f;
         }
         for (int i = 0; i < players.Count; i++) {
-            playerValues[players[i].playerIndex] += Map.map((float)players[i].totalHealed, 0.0f, highestKillsValue, 0.0f, 1.0f);
+            playerValues[players[i].playerIndex] += Map.map((float)players[i].totalHealed, 0.0f, highestValue, 0.0f, 1.0f);
         }
 
         playerOfRoundIndex = players[0].playerIndex;
