@@ -286,7 +286,7 @@ public static partial class LevelGenScene
         return spawner;
     }
 
-    // Debug tools (job 15): keys 1-5 equip items and generated guns on player 1; BakeTester bakes its own baker's
+    // Debug tools: keys 1-5 equip items and generated guns on player 1; BakeTester bakes its own baker's
     // group at start (a test floor with its light, off the board) and SHTest samples that group every frame
     static void DebugTools()
     {
