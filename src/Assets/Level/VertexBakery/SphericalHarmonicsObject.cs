@@ -23,9 +23,9 @@ public class SphericalHarmonicsObject : MonoBehaviour {
         for (int i = 0; i < bakingGroup.vertexLights.Count; i++) {
             VertexLight vl = bakingGroup.vertexLights[i];
 
-            Vector3 positionOffsetFromNormal = vl.GetLightOffsetFromPoint(samplePoint.position);
-            float pointDistance = positionOffsetFromNormal.magnitude;
-            Vector3 pointDirection = positionOffsetFromNormal / pointDistance;
+            Vector3 lightOffset = vl.GetLightOffsetFromPoint(samplePoint.position);
+            float pointDistance = lightOffset.magnitude;
+            Vector3 pointDirection = lightOffset / pointDistance;
 
             Color tempPointColor = vl.GetColorAtPoint(samplePoint.position, pointDirection);
             sh.AddDirectionalLight(pointDirection, tempPointColor, 1f);
