@@ -5,31 +5,31 @@ using Xunit;
 
 public class ChestTests
 {
-	// Job 7: player 1 steps next to a chest; the item prompt lists the items with names and descriptions,
+	// Player 1 steps next to a chest; the item prompt lists the items with names and descriptions,
 	// the player picks the gun on the debug item button and confirms: the gun is equipped and the walk ends.
 	[Fact]
 	public void SteppingNextToAChestOpensTheItemPrompt()
 	{
-		JobPlay.Start(1);
-		Creature player = JobPlay.P(0);
+		Play.Start(1);
+		Creature player = Play.P(0);
 		ItemCache chest = ChestSpawner.instance.chests[0];
 		System.Func<Tile, bool> free = t => t.type == TileType.Flat && !t.isProp && t.occupier == null;
 		Tile to = chest.neighborTiles.First(t => free(t) && t.cardinalConnections.Any(c => free(c.connectedTile)));
 		TileConnection from = to.cardinalConnections.First(c => free(c.connectedTile));
 		player.TeleportTo(from.connectedTile);
-		JobPlay.Move((Direction)((int)from.direction ^ 1));
+		Play.Move((Direction)((int)from.direction ^ 1));
 
 		Assert.True(ItemCacheManager.instance.itemPromptOpen && chest.opened);
 		Assert.Equal(1, ChestSpawner.instance.chestsOpened);
-		List<DebugItemUI> boxes = JobPlay.Ui.playerItemSelectors[0].itemUIs;
-		Assert.Equal(chest.items.Select(JobPlay.Ui.ItemToName), boxes.Take(chest.items.Count).Select(b => b.nameText.text));
+		List<DebugItemUI> boxes = Play.Ui.playerItemSelectors[0].itemUIs;
+		Assert.Equal(chest.items.Select(Play.Ui.ItemToName), boxes.Take(chest.items.Count).Select(b => b.nameText.text));
 		Assert.All(boxes.Take(chest.items.Count), b => Assert.NotEmpty(b.descriptionText.text));
 		GunItem gun = chest.items.OfType<GunItem>().First();
-		JobPlay.Ui.SelectItem(boxes[chest.items.IndexOf(gun)]);
+		Play.Ui.SelectItem(boxes[chest.items.IndexOf(gun)]);
 		ItemCacheManager.instance.ConfirmItems();
 		GameHarness.RunUntil(() => !player.isMoving);
 
-		Assert.False(JobPlay.Ui.itemDoneButton.activeSelf);
+		Assert.False(Play.Ui.itemDoneButton.activeSelf);
 		Assert.Same(gun, player.creatureGun.currentGunItem);
 		Assert.Same(to, player.currentTile);
 		Assert.Equal(1, player.actionsLeft);
@@ -41,8 +41,8 @@ public class ChestTests
 	[Fact]
 	public void ItemPicksAreOnePerPlayerAndConfirmEquipsThem()
 	{
-		JobPlay.Start(3);
-		Creature p0 = JobPlay.P(0), p1 = JobPlay.P(1), p2 = JobPlay.P(2);
+		Play.Start(3);
+		Creature p0 = Play.P(0), p1 = Play.P(1), p2 = Play.P(2);
 		ItemCacheManager cache = ItemCacheManager.instance;
 		ItemCache chest = ChestSpawner.instance.chests[0];
 		System.Func<Item.ItemType, Item> make = type => Object.Instantiate(chest.itemPrefabs.First(i => i.type == type), Vector3.zero, Quaternion.identity);

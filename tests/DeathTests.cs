@@ -4,34 +4,34 @@ using Xunit;
 
 public class DeathTests
 {
-	// Job 9: a lone player killed by an enemy gets the revive button; reviving brings it back with full health
+	// A lone player killed by an enemy gets the revive button; reviving brings it back with full health
 	// on its turn. With the revives used up the last death is game over: the game-over screen with the totals,
 	// and the game-over button's ResetGame goes back to the menu with the player still signed in.
 	[Fact]
 	public void DeathReviveAndGameOver()
 	{
-		JobPlay.Start(1);
-		Creature player = JobPlay.P(0);
+		Play.Start(1);
+		Creature player = Play.P(0);
 		Player revives = player.GetComponent<Player>();
 		for (int left = 1; left >= 0; left--)
 		{
-			JobPlay.Hit(player, 100000, JobPlay.Enemies[0]);
+			Play.Hit(player, 100000, Play.Enemies[0]);
 			Assert.True(player.dead);
-			Assert.True(JobPlay.Ui.playerReviveButtons[0].activeSelf);
-			JobPlay.Ui.PressPlayerRevive(0);
+			Assert.True(Play.Ui.playerReviveButtons[0].activeSelf);
+			Play.Ui.PressPlayerRevive(0);
 			Assert.False(player.dead || GameSession.instance.gameOver);
 			Assert.Equal(player.GetMaxHealthValue(), player.health);
 			Assert.Equal(left, revives.revives);
 			Assert.Same(player, GameSession.instance.turnCreature);
-			Assert.False(JobPlay.Ui.playerReviveButtons[0].activeSelf);
+			Assert.False(Play.Ui.playerReviveButtons[0].activeSelf);
 		}
 		int chests = ChestSpawner.instance.chests.Count;
-		JobPlay.Hit(player, 100000, JobPlay.Enemies[0]);
+		Play.Hit(player, 100000, Play.Enemies[0]);
 		GameHarness.Wait(4f);
 
 		Assert.True(GameSession.instance.gameOver);
-		Assert.True(JobPlay.Ui.gameOverText.activeSelf && JobPlay.Ui.gameOverButton.activeSelf);
-		Assert.False(JobPlay.Ui.playerReviveButtons[0].activeSelf);
+		Assert.True(Play.Ui.gameOverText.activeSelf && Play.Ui.gameOverButton.activeSelf);
+		Assert.False(Play.Ui.playerReviveButtons[0].activeSelf);
 		PostMatchStatElement[] totals = PostMatchManager.instance.postMatchElements;
 		Assert.Equal(new[] { "GAME OVER", "FLOORS COMPLETE", "TOTAL DAMAGE DEALT", "TOTAL ENEMIES KILLED", "TOTAL LOOT CHESTS" }, totals.Select(e => e.header.text));
 		Assert.Equal(new[] { "0", "0/" + chests }, new[] { totals[1].value.text, totals[4].value.text });
@@ -47,27 +47,27 @@ public class DeathTests
 	[Fact]
 	public void GameOverOnlyWhenNobodyIsLeftToReviveAndPermadeath()
 	{
-		JobPlay.Start(2);
-		Creature p0 = JobPlay.P(0), p1 = JobPlay.P(1);
-		Creature enemy = JobPlay.Enemies[0];
+		Play.Start(2);
+		Creature p0 = Play.P(0), p1 = Play.P(1);
+		Creature enemy = Play.Enemies[0];
 		Assert.Equal(new[] { 1, 1 }, new[] { p0, p1 }.Select(p => p.GetComponent<Player>().revives));
 		Assert.All(new[] { p0, p1 }, p => Assert.Equal(p.maxBatteries + p.GetStatValue(StatType.AbilityPower), p.currentBatteries));
 
 		p1.Die(new DamageData(0, null, p1, p1.color, false), true);
-		Assert.False(JobPlay.Ui.playerReviveButtons[1].activeSelf);
-		JobPlay.Hit(p0, 100000, enemy);
+		Assert.False(Play.Ui.playerReviveButtons[1].activeSelf);
+		Play.Hit(p0, 100000, enemy);
 		Assert.False(GameSession.instance.gameOver);
 		Assert.True(GameSession.instance.NoPlayersLeftButRevives());
 		GameSession.instance.AdvanceTurn();
 		Assert.Same(p0, GameSession.instance.turnCreature);
-		JobPlay.Ui.PressPlayerRevive(0);
+		Play.Ui.PressPlayerRevive(0);
 		Assert.False(p0.dead);
 
-		JobPlay.NextFloor();
+		Play.NextFloor();
 		Assert.Null(GameSession.instance.players[1]);
 		Assert.DoesNotContain(p1, GameSession.instance.allCreatures);
-		Assert.Same(p0, JobPlay.P(0));
-		JobPlay.Hit(p0, 100000, JobPlay.Enemies[0]);
+		Assert.Same(p0, Play.P(0));
+		Play.Hit(p0, 100000, Play.Enemies[0]);
 		Assert.True(GameSession.instance.gameOver);
 	}
 }

@@ -5,7 +5,7 @@ using Xunit;
 
 public class DebugToolsTests
 {
-	// Job 15: keys 1-5 equip the testers' items and generated guns on player 1; the scene's BakeTester has
+	// Keys 1-5 equip the testers' items and generated guns on player 1; the scene's BakeTester has
 	// baked its test floor and SHTest lights it; the context-menu CheckOccupied marks occupied tiles for a
 	// second; TestRequest shows a test leaderboard.
 	[Fact]

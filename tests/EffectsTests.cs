@@ -23,7 +23,7 @@ public class EffectsTests
 		return StandIn.LiveObjects().Select(go => go.GetComponent<T>()).Where(c => c != null).ToArray();
 	}
 
-	// Job 14: the visual scripts' Update loops and coroutines move, light, tint and fade things over frames,
+	// The visual scripts' Update loops and coroutines move, light, tint and fade things over frames,
 	// in the menu and on the first floor.
 	[Fact]
 	public void VisualScriptsAnimateTheMenuAndTheFloor()

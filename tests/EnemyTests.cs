@@ -5,18 +5,18 @@ using Xunit;
 
 public class EnemyTests
 {
-	// Job 6: player 1 walks through the door of the crawlers' room; the aggroed crawlers take it as target,
+	// Player 1 walks through the door of the crawlers' room; the aggroed crawlers take it as target,
 	// path to it and hit it, then the turn comes back to the player.
 	[Fact]
 	public void AggroedEnemiesHuntAndHitThePlayer()
 	{
-		JobPlay.Start(1, 26);
-		Creature player = JobPlay.P(0);
-		JobPlay.Move(Direction.North, Direction.North, Direction.North, Direction.North);
-		JobPlay.Move(Direction.West, Direction.West, Direction.North, Direction.West);
-		JobPlay.UntilTurnOf(player);
+		Play.Start(1, 26);
+		Creature player = Play.P(0);
+		Play.Move(Direction.North, Direction.North, Direction.North, Direction.North);
+		Play.Move(Direction.West, Direction.West, Direction.North, Direction.West);
+		Play.UntilTurnOf(player);
 
-		List<Creature> hunters = JobPlay.Enemies.Where(e => e.aggroed).ToList();
+		List<Creature> hunters = Play.Enemies.Where(e => e.aggroed).ToList();
 		Assert.NotEmpty(hunters);
 		Assert.All(hunters, e => Assert.Same(player, e.GetComponent<AI>().currentTargetCreature));
 		Assert.Contains(hunters, e => Vector2Int.DistanceMan(e.currentTile.position, player.currentTile.position) == 1);
@@ -29,7 +29,7 @@ public class EnemyTests
 	[Fact]
 	public void PathfindingRespectsTerrainAndBlockers()
 	{
-		Board board = JobPlay.Grid(
+		Board board = Play.Grid(
 			"########",
 			"#......#",
 			"#.####.#",
@@ -48,7 +48,7 @@ public class EnemyTests
 		Assert.Equal(0, through.GetNumberOfDoors(1));
 		Assert.Equal(9, path(TileType.Flat, true, false).distance);
 
-		Creature blocker = JobPlay.Body("Players", middle);
+		Creature blocker = Play.Body("Players", middle);
 		Assert.Equal(9, path(walk, true, false).distance);
 		Assert.Equal(5, path(walk, false, false).distance);
 		blocker.teamID = "Enemies";
@@ -58,7 +58,7 @@ public class EnemyTests
 		Assert.Equal(5, path(walk, true, false).distance);
 		Assert.Equal(9, path(walk, true, true).distance);
 
-		JobPlay.Body("Players", target);
+		Play.Body("Players", target);
 		Assert.Equal(9, path(walk, true, true).distance);
 		board[1, 2].isProp = true;
 		Assert.Null(path(walk, true, true));
@@ -71,14 +71,14 @@ public class EnemyTests
 	[Fact]
 	public void AggroAndUnaggroDistancesAndWarnings()
 	{
-		JobPlay.Start(1);
+		Play.Start(1);
 		GameSession session = GameSession.instance;
-		Creature player = JobPlay.P(0);
-		Creature enemy = JobPlay.Enemies[0];
+		Creature player = Play.P(0);
+		Creature enemy = Play.Enemies[0];
 		AI ai = enemy.GetComponent<AI>();
 		CreatureHealthUI eyes = ai.uiHolder.Cast<Transform>().Select(t => t.GetComponent<CreatureHealthUI>()).First(u => u.gameObject.activeSelf);
-		Tile near = enemy.currentTile.sourceRoom.tiles.First(t => t.occupier == null && !t.isProp && JobPlay.Distance(t, enemy.currentTile) < ai.properties.aggroDistance);
-		Tile far = session.currentBoard.rooms.SelectMany(r => r.tiles).First(t => JobPlay.Distance(t, enemy.currentTile) > ai.properties.unaggroDistance);
+		Tile near = enemy.currentTile.sourceRoom.tiles.First(t => t.occupier == null && !t.isProp && Play.Distance(t, enemy.currentTile) < ai.properties.aggroDistance);
+		Tile far = session.currentBoard.rooms.SelectMany(r => r.tiles).First(t => Play.Distance(t, enemy.currentTile) > ai.properties.unaggroDistance);
 		List<Creature> aggroed, unaggroed;
 
 		session.GetAggroedEnemies(new List<Tile> { far, near }, player, out aggroed, out unaggroed);
@@ -106,7 +106,7 @@ public class EnemyTests
 
 		ai.AggroAndDeaggroCreatures(new List<Tile> { player.currentTile.connections[0].connectedTile });
 		Assert.True(enemy.aggroed);
-		ai.AggroAndDeaggroCreatures(new List<Tile> { session.currentBoard.rooms.SelectMany(r => r.tiles).First(t => JobPlay.Distance(t, player.currentTile) > ai.properties.unaggroDistance) });
+		ai.AggroAndDeaggroCreatures(new List<Tile> { session.currentBoard.rooms.SelectMany(r => r.tiles).First(t => Play.Distance(t, player.currentTile) > ai.properties.unaggroDistance) });
 		Assert.False(enemy.aggroed);
 	}
 
@@ -114,8 +114,8 @@ public class EnemyTests
 	[Fact]
 	public void EnemyLevelScalesByFloorAndPlayerCount()
 	{
-		JobPlay.Start(1);
-		AI crawler = JobPlay.Enemies.Select(e => e.GetComponent<AI>()).First(a => a.name.StartsWith("Crawler"));
+		Play.Start(1);
+		AI crawler = Play.Enemies.Select(e => e.GetComponent<AI>()).First(a => a.name.StartsWith("Crawler"));
 		// base: HP 2, GunPower 1, Speed 2, Range 1, Defense 0
 		int[][] cases =
 		{
@@ -143,10 +143,10 @@ public class EnemyTests
 	[Fact]
 	public void TargetIsChosenByThreatThenDistance()
 	{
-		JobPlay.Start(2);
-		Creature p0 = JobPlay.P(0), p1 = JobPlay.P(1);
+		Play.Start(2);
+		Creature p0 = Play.P(0), p1 = Play.P(1);
 		p1.TeleportTo(GameSession.instance.currentBoard[p0.currentTile.position.x + 1, p0.currentTile.position.y - 1]);
-		AI shot = JobPlay.Enemies[0].GetComponent<AI>(), calm = JobPlay.Enemies[1].GetComponent<AI>();
+		AI shot = Play.Enemies[0].GetComponent<AI>(), calm = Play.Enemies[1].GetComponent<AI>();
 		List<Tile> spots = GameSession.instance.currentBoard.rooms[1].tiles.Where(t => t.occupier == null && !t.isProp && t.type == TileType.Flat).ToList();
 		shot.creature.TeleportTo(spots[0]);
 		calm.creature.TeleportTo(spots.Last());
@@ -155,15 +155,15 @@ public class EnemyTests
 		shot.AddKnownPlayer(p0);
 		calm.AddKnownPlayer(p1);
 		calm.AddKnownPlayer(p0);
-		Creature nearest = JobPlay.Distance(p0.currentTile, calm.creature.currentTile) < JobPlay.Distance(p1.currentTile, calm.creature.currentTile) ? p0 : p1;
-		Assert.True(JobPlay.Distance(p0.currentTile, shot.creature.currentTile) < JobPlay.Distance(p1.currentTile, shot.creature.currentTile));
+		Creature nearest = Play.Distance(p0.currentTile, calm.creature.currentTile) < Play.Distance(p1.currentTile, calm.creature.currentTile) ? p0 : p1;
+		Assert.True(Play.Distance(p0.currentTile, shot.creature.currentTile) < Play.Distance(p1.currentTile, shot.creature.currentTile));
 
-		JobPlay.EnemyTurn(shot.creature);
-		JobPlay.EnemyTurn(calm.creature);
+		Play.EnemyTurn(shot.creature);
+		Play.EnemyTurn(calm.creature);
 		Assert.Same(p1, shot.currentTargetCreature);
 		Assert.Same(nearest, calm.currentTargetCreature);
 		p1.cloaked = true;
-		JobPlay.EnemyTurn(shot.creature);
+		Play.EnemyTurn(shot.creature);
 		Assert.Same(p0, shot.currentTargetCreature);
 	}
 
@@ -172,25 +172,25 @@ public class EnemyTests
 	[Fact]
 	public void VantageIsTheNearestAttackTileElseTheTurnIsSkipped()
 	{
-		JobPlay.Start(1);
-		Creature player = JobPlay.P(0);
-		Creature crawler = JobPlay.Enemies.First(e => e.name.StartsWith("Crawler") && e.currentTile.sourceRoom.max.x - e.currentTile.sourceRoom.min.x >= 3);
+		Play.Start(1);
+		Creature player = Play.P(0);
+		Creature crawler = Play.Enemies.First(e => e.name.StartsWith("Crawler") && e.currentTile.sourceRoom.max.x - e.currentTile.sourceRoom.min.x >= 3);
 		Room room = crawler.currentTile.sourceRoom;
-		foreach (Creature other in JobPlay.Enemies.Where(e => e != crawler)) other.TeleportTo(GameSession.instance.currentBoard[0, 0]);
+		foreach (Creature other in Play.Enemies.Where(e => e != crawler)) other.TeleportTo(GameSession.instance.currentBoard[0, 0]);
 		foreach (Tile t in room.tiles.Where(t => !(t is Door))) { t.isProp = false; t.type = TileType.Flat; }
 		room.SetDiscovered(true, true);
 		crawler.TeleportTo(room[room.min.x, room.min.y + 1]);
 		player.TeleportTo(room[room.min.x + 3, room.min.y + 1]);
 		crawler.GetComponent<AI>().AddKnownPlayer(player);
 
-		JobPlay.EnemyTurn(crawler);
+		Play.EnemyTurn(crawler);
 		Assert.Same(room[room.min.x + 2, room.min.y + 1], crawler.currentTile);
 		Assert.True(player.health < player.GetMaxHealthValue());
 
 		crawler.TeleportTo(room[room.min.x, room.min.y + 1]);
 		foreach (TileConnection c in crawler.currentTile.connections) c.connectedTile.isProp = true;
 		int health = player.health;
-		JobPlay.EnemyTurn(crawler);
+		Play.EnemyTurn(crawler);
 		Assert.Same(room[room.min.x, room.min.y + 1], crawler.currentTile);
 		Assert.Equal(health, player.health);
 	}
@@ -199,7 +199,7 @@ public class EnemyTests
 	[Fact]
 	public void SelfHealBelowThresholdWithCooldown()
 	{
-		JobPlay.Start(1);
+		Play.Start(1);
 		EnemySpawner spawner = GameSession.instance.enemySpawner;
 		Tile tile = GameSession.instance.currentBoard.rooms[0].tiles.First(t => t.occupier == null && !t.isProp && t.type == TileType.Flat);
 		Creature brute = spawner.SpawnEnemy(spawner.enemyPrefabs[2].prefab, tile, 0).GetComponent<Creature>();
@@ -212,7 +212,7 @@ public class EnemyTests
 		{
 			brute.health = Mathf.RoundToInt(max * fraction);
 			int before = brute.health;
-			JobPlay.EnemyTurn(brute);
+			Play.EnemyTurn(brute);
 			return brute.health - before;
 		};
 
@@ -223,8 +223,8 @@ public class EnemyTests
 	}
 }
 
-// What several job tests do: the debug UI's buttons, creatures put in place, turns run to their end.
-static class JobPlay
+// What several tests do: the debug UI's buttons, creatures put in place, turns run to their end.
+static class Play
 {
 	public static DebugUIManager Ui { get { return DebugUIManager.instance; } }
 	public static List<Creature> Enemies { get { return GameSession.instance.GetCreatureTeam("Enemies"); } }

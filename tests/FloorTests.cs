@@ -4,33 +4,33 @@ using Xunit;
 
 public class FloorTests
 {
-	// Job 8: player 1 steps onto the exit with no enemy alerted: post-match stats and player of the round,
+	// Player 1 steps onto the exit with no enemy alerted: post-match stats and player of the round,
 	// a stat point to spend in the upgrade window, then the next floor with the upgraded player carried over.
 	[Fact]
 	public void SteppingOnTheExitFinishesTheFloor()
 	{
-		JobPlay.Start(1);
-		Creature player = JobPlay.P(0);
-		JobPlay.Move(ExitStep(player));
+		Play.Start(1);
+		Creature player = Play.P(0);
+		Play.Move(ExitStep(player));
 		GameHarness.Wait(4f);
 
 		Assert.False(GameSession.instance.sessionActive);
 		Assert.Equal("FLOOR 1 COMPLETED", PostMatchManager.instance.postMatchElements[0].value.text);
 		Assert.Equal("PLAYER 0", PostMatchManager.instance.playerOfRoundName.text);
-		Assert.True(JobPlay.Ui.upgradeWindows[0].activeSelf);
+		Assert.True(Play.Ui.upgradeWindows[0].activeSelf);
 		Assert.Equal(1, player.GetComponent<Player>().statPoints);
-		JobPlay.Ui.UpgradeStat("HP_0");
-		Assert.Equal("Points Left: 0", JobPlay.Ui.statPointTexts[0].text);
-		JobPlay.Ui.ConfirmStats(0);
-		JobPlay.NextFloor();
+		Play.Ui.UpgradeStat("HP_0");
+		Assert.Equal("Points Left: 0", Play.Ui.statPointTexts[0].text);
+		Play.Ui.ConfirmStats(0);
+		Play.NextFloor();
 
 		Assert.Equal(1, GameSession.instance.level);
-		Assert.Same(player, JobPlay.P(0));
+		Assert.Same(player, Play.P(0));
 		Assert.Equal(11, player.stats[(int)StatType.HP].value);
 		Assert.Equal(player.GetMaxHealthValue(), player.health);
 		Assert.Same(GameSession.instance.GetStartingTile(0), player.currentTile);
 		Assert.Equal("FLOOR 2", GameSession.instance.boardSpawner.startingElevatorObject.GetComponent<ElevatorRoom>().floorText.text);
-		Assert.False(JobPlay.Ui.upgradeWindows[0].activeSelf);
+		Assert.False(Play.Ui.upgradeWindows[0].activeSelf);
 		Assert.Empty(GameHarness.Errors());
 	}
 
@@ -39,25 +39,25 @@ public class FloorTests
 	[Fact]
 	public void ExitBlockedWhileAlertedAndUpgradesLimitedByPoints()
 	{
-		JobPlay.Start(1);
-		Creature player = JobPlay.P(0);
-		Creature enemy = JobPlay.Enemies[0];
+		Play.Start(1);
+		Creature player = Play.P(0);
+		Creature enemy = Play.Enemies[0];
 		enemy.GetComponent<AI>().AddKnownPlayer(player);
 		Direction step = ExitStep(player);
 		Tile before = player.currentTile;
-		JobPlay.Move(step);
+		Play.Move(step);
 		Assert.True(GameSession.instance.sessionActive);
 		Assert.Equal("CANNOT LEAVE, ENEMIES ARE ALERTED TO YOUR PRESENCE!", PlayerQueueManager.instance.infoText.text);
 
-		JobPlay.Hit(enemy, 100000, player);
+		Play.Hit(enemy, 100000, player);
 		player.TeleportTo(before);
-		JobPlay.Move(step);
+		Play.Move(step);
 		GameHarness.Wait(2f);
 		Assert.False(GameSession.instance.sessionActive);
 
 		Player points = player.GetComponent<Player>();
 		points.statPoints = 2;
-		DebugUIManager ui = JobPlay.Ui;
+		DebugUIManager ui = Play.Ui;
 		Assert.True(ui.UpgradePlayer(0, StatType.Range));
 		Assert.True(ui.UpgradePlayer(0, StatType.Speed));
 		Assert.False(ui.UpgradePlayer(0, StatType.GunPower));

@@ -3,7 +3,7 @@ using NDream.AirConsole;
 using UnityEngine;
 using Xunit;
 
-// Job 10: at game over the floors and kills are stored and the four leaderboards show them.
+// At game over the floors and kills are stored and the four leaderboards show them.
 public class LeaderboardTests
 {
 	// each shown entry as "RANK NAMES SCORE [COUNTRY]"

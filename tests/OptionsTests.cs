@@ -4,7 +4,7 @@ using Xunit;
 
 public class OptionsTests
 {
-	// Job 12: difficulty picked in the menu changes the icon and the starting floor; quality switches the
+	// Difficulty picked in the menu changes the icon and the starting floor; quality switches the
 	// camera effects; every live Sound, those of the new scene and cloned prefabs too, follows the volumes.
 	[Fact]
 	public void DifficultyQualityAndVolumeReachTheGame()

@@ -3,7 +3,7 @@ using NDream.AirConsole;
 using UnityEngine;
 using Xunit;
 
-// Job 11: phones (AirConsole) join, play their turns, pick items, ready up; a phone that leaves is dropped.
+// Phones (AirConsole) join, play their turns, pick items, ready up; a phone that leaves is dropped.
 public class PhoneTests
 {
 	// Boots on AirConsole, connects a phone per "NICK UID COUNTRY" (devices 1, 2, ...; the first is the

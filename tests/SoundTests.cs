@@ -5,7 +5,7 @@ using Xunit;
 
 public class SoundTests
 {
-	// Job 13: the session starts shuffled looping music and ambience, the intro voice-over ducks the music and fades
+	// The session starts shuffled looping music and ambience, the intro voice-over ducks the music and fades
 	// it back, a walk plays footsteps on the walker's Sound, and stopping a track fades it out.
 	[Fact]
 	public void SessionMusicAmbienceVoiceOverFootstepsAndFades()
